@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// A callback with no arguments.
+/// </summary>
+public delegate void ActionDelegate();

@@ -1,0 +1,18 @@
+using UnityEngine.UI;
+using UnityEngine;
+using Britero;
+using Protocol;
+using Com.Game.Module;
+using Com.Game;
+
+using DraroMex;
+
+public class ClipCell
+{
+	public AudioClip clip;
+	public long timeStamp;
+	public ClipCell(AudioClip clip)
+	{
+		this.clip = clip;
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Z言，
+/// </summary>
+public enum Language
+{
+    zhHans,
+
+}
