@@ -153,7 +153,7 @@ public class ActivityBaseScene : Scene
 
     public override void Exit()
     {
-        animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public override void DidIn()

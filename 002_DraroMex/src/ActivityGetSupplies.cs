@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
 using Britero;
+using Core = Britero.Core;
 
 /// <summary>
 /// Daily supply page. Its state comes from CheckActivityGetSupplyState, and the GetSupplyUpdater on

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Britero;
 using LitJson;
 
-using HttpManager;
+using static HttpManager;
 
 /// <summary>
 /// One row of the new-server login reward list, showing up to four bonus items with a claim button

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Britero;
 using LitJson;
 
-using HttpManager;
+using static HttpManager;
 
 /// <summary>
 /// Popup describing one sign-in gift, offering claim and cancel when claimable, otherwise just
@@ -63,7 +63,7 @@ public class ActivitySignInDetail : Britero.Scene {
 	/// Only starts the out animation; hiding waits for DidOut so the transition can finish.
 	/// </summary>
 	public override void Exit() {
-		m_objTransition.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 	
 	public override void DidIn() {

@@ -81,7 +81,7 @@ public class ArenaBaseScene : Scene
 
     public override void Exit()
     {
-        _AnimationController.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     /// <summary>

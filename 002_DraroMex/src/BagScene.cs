@@ -72,7 +72,7 @@ public class BagScene : Scene
 
 	public override void Exit()
 	{
-		m_animator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	public override void DidIn()

@@ -152,7 +152,7 @@ public class BattleFighterData
         // Cleared first so calling this again with a different level does not keep bonuses from
         // the earlier call.
         m_abilityEffectMap.Clear();
-        int abilityEffectTypeMax = (int)DataMgr.AbilityEffectType.Count;
+        int abilityEffectTypeMax = (int)DataMgr.AbilityEffectType.EffectTypeCount;
         for (int k = 0; k < abilityEffectTypeMax; ++k)
         {
             int mergedParam = MergeAbilityEffectParams(k, affectList);

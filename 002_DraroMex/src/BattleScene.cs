@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using EZFramework;
 using LitJson;
 using UnityEngine;
 using UnityEngine.Events;

@@ -111,7 +111,7 @@ public class BlackmarketBaseScene : Scene
 
 	public override void Exit ()
 	{
-		GetAnimator ().SetTrigger ("out");
+		m_anim.SetTrigger ("out");
 	}
 
 	/// <summary>

@@ -96,6 +96,6 @@ public class BlackmarketBuyCountScene : Scene
 	}
 	public override void Exit ()
 	{
-		this.GetAnimator ().SetTrigger ("out");
+		m_anim.SetTrigger ("out");
 	}
 }

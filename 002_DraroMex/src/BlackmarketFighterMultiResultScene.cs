@@ -120,7 +120,7 @@ public class BlackmarketFighterMultiResultScene : Scene
 	
 	public override void Exit ()
 	{
-		this.GetAnimator ().SetTrigger ("out");
+		m_anim.SetTrigger ("out");
 	}
 	
 	/// <summary>

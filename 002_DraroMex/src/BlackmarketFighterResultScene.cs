@@ -111,7 +111,7 @@ public class BlackmarketFighterResultScene : Scene
 
     public override void Exit()
     {
-        m_transitor.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     private void RefreshData(JsonData draftResult)

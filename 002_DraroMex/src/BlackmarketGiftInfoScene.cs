@@ -69,7 +69,7 @@ public class BlackmarketGiftInfoScene : Scene
 
     public override void Exit()
     {
-        m_transitor.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public override void OnLostTop(bool isHide)

@@ -58,17 +58,17 @@ public class BlackmarketRechargeCellPan
 			// coins from the server before confirming and invoking callback.
 			SDKHelper.Pay(payItem.ProductId, payItem.Bucks, payItem.StatPrice, (supersdkUnity.SuperSDKPayAction result) => {
 				UIUtils.HideWaiting();
-				if (result == SuperSDKPayAction.SUPER_ACTION_PAY_SUCCESS)
+				if (result == SuperSDKPayAction.PaySuccess)
 				{
 					HttpClient.CheckPlayerCoins((LitJson.JsonData data) => {
 			            UIUtils.ShowMessageBox(TextData.Instance["pay_success"], "OK");
 			            callback();
 					});
-				} else if (result == SuperSDKPayAction.SUPER_ACTION_PAY_FAIL) {
+				} else if (result == SuperSDKPayAction.PayFail) {
 					UIUtils.ShowPrompt(m_scene, "pay_fail_buy");
-				} else if (result == SuperSDKPayAction.SUPER_ACTION_WX_PAYING) {
+				} else if (result == SuperSDKPayAction.WxPaying) {
 					SuperSDKTools.OnPaying();
-				} else if (result == SuperSDKPayAction.SUPER_ACTION_WX_PAY_CHECK) {
+				} else if (result == SuperSDKPayAction.WxPayCheck) {
 					SuperSDKTools.OnPayWaitCheck();
 				}
 			});

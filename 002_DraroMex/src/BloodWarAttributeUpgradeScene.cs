@@ -176,6 +176,6 @@ public class BloodWarAttributeUpgradeScene : Scene
     // 退出时
     public override void Exit()
     {
-        Animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

@@ -62,6 +62,6 @@ public class BloodWarAwardDetailScene : Scene
     // 退出时
     public override void Exit()
     {
-        Animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

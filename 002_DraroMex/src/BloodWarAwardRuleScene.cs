@@ -80,7 +80,7 @@ public class BloodWarAwardRuleScene : Scene
 
 	public override void Exit ()
 	{
-		m_animator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	#endregion

@@ -50,6 +50,6 @@ public class BloodWarBattleEnd : Scene
     // 退出时
     public override void Exit()
     {
-        Animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

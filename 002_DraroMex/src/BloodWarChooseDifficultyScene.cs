@@ -248,7 +248,7 @@ public class BloodWarChooseDifficultyScene : Britero.Scene
 	
 	public override void Exit()
 	{
-		anim.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 	
 }

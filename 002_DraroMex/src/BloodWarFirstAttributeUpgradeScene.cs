@@ -145,6 +145,6 @@ public class BloodWarFirstAttributeUpgradeScene : Britero.Scene
 	
 	public override void Exit()
 	{
-		anim.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 }

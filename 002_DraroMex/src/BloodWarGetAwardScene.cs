@@ -153,7 +153,7 @@ public class BloodWarGetAwardScene : Scene
 
     public override void Exit()
     {
-        animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     private void ClearCellList()

@@ -157,6 +157,6 @@ public class BloodWarHomePageScene : Scene
 
     public override void Exit()
     {
-        animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

@@ -131,7 +131,7 @@ public class BloodWarRankingScene : Scene
 
 	public override void Exit ()
 	{
-		m_animator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	#endregion

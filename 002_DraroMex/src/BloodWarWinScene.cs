@@ -130,7 +130,7 @@ public class BloodWarWinScene : Scene
 
 	public override void Exit ()
 	{
-		m_animator.SetTrigger ("out");
+		m_anim.SetTrigger ("out");
 	}
 
 	#endregion

@@ -98,7 +98,7 @@ public class CampaignAwardInformationScene : Scene
 
 	public override void Exit ()
 	{
-		m_animator.SetTrigger ("out");
+		m_anim.SetTrigger ("out");
 	}
 
 	#endregion

@@ -3,11 +3,9 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using System;
-using DG.Tweening;
 using LitJson;
 using Britero;
 using Britero.Core;
-using Britero.Utils;
 
 public class CampaignBaseScene : Scene
 {
@@ -180,7 +178,7 @@ public class CampaignBaseScene : Scene
 
 	public override void Exit()
 	{
-		yr.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	public void OnGet()

@@ -117,7 +117,7 @@ public class CampaignChooseChapterScene : Scene
 
     public override void Exit()
     {
-        m_animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public override void DidOut()

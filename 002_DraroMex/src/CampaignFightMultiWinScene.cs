@@ -88,7 +88,7 @@ public class CampaignFightMultiWinScene : Scene {
     }
 
     public override void Exit(){
-        yr.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     private float AddSeparate(float totalHeight) {

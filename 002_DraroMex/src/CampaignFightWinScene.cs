@@ -261,6 +261,6 @@ public class CampaignFightWinScene : Scene {
     }
 
     public override void Exit(){
-        yr.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

@@ -38,6 +38,6 @@ public class CampaignLineupChangeScene : Scene {
     }
 
     public override void Exit(){
-        yr.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

@@ -101,7 +101,7 @@ public class CampaignRankingScene : Britero.Scene {
 	}
 
 	public override void Exit(){
-        RootAnimator.SetTrigger ("out");
+        m_anim.SetTrigger ("out");
 	}
 
 	public override void DidOut()

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EZFramework;
 using UnityEngine.UI;
 using UnityEngine;
 using Britero;

@@ -72,6 +72,6 @@ public class ChallengeHomeScene : Britero.Scene
 
 	public override void Exit()
 	{
-		yr.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 }

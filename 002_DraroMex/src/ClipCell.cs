@@ -1,9 +1,6 @@
 using UnityEngine.UI;
 using UnityEngine;
 using Britero;
-using Protocol;
-using Com.Game.Module;
-using Com.Game;
 
 using DraroMex;
 

@@ -41,7 +41,7 @@ public class CreateForce: Scene
 
     public override void Exit()
 	{
-		outTrigger.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
     public override void DidIn()

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Britero;
 using LitJson;
 
-using HttpManager;
+using static HttpManager;
 
 /// <summary>
 /// Scrolling panel listing a score chest's rewards, each row framed by separator rows.

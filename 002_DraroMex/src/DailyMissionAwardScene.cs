@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Britero;
 using LitJson;
 
-using HttpManager;
+using static HttpManager;
 
 /// <summary>
 /// Popup showing one daily-mission score chest, reusing the black market gift info prefab with only
@@ -87,7 +87,7 @@ public class DailyMissionAwardScene : Britero.Scene {
 	}
 	
 	public override void Exit() {
-		m_objTransition.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	public override void OnLostTop(bool isHide)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Britero;
 using LitJson;
 
-using HttpManager;
+using static HttpManager;
 
 /// <summary>
 /// One daily mission row showing progress and one of three states: claimed, claimable, or

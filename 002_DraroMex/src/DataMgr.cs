@@ -87,6 +87,10 @@ public class DataMgr {
 		FirstSecondDamageSub,			// 对首发鱼雷和二连撞击减伤加点
 		CriAttackDamageMultipleAdd,		// 暴击时伤害增加倍率
 		EffectTypeCount,				// 特性种类（计数预留位）
+		ValueOr,
+		ValueAnd,
+		OccurOdds,
+		TimesInRound,
 	}
 	public enum LevelUnlockType
 	{

@@ -52,7 +52,7 @@ public class EquipmentEnhanceResultScene : Scene
 
     public override void Exit()
     {
-        Animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public void RefreshData(Equipment equipment, int levelOld, bool showCritical)

@@ -87,7 +87,7 @@ public class EquipmentEnhanceScene : Scene
 
     public override void Exit()
     {
-        Animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     private void RefreshData()

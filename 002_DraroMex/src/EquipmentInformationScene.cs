@@ -345,7 +345,7 @@ public class EquipmentInformationScene : Scene {
 	
 	public override void Exit()
 	{
-		this.m_Animator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 	
 	/// <summary>

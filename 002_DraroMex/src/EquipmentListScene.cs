@@ -169,7 +169,7 @@ public class EquipmentListScene : Britero.Scene
 
 	public override void Exit ()
 	{
-		anim.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	public override void DidOut ()

@@ -59,7 +59,7 @@ public class EquipmentMeltResultScene : Britero.Scene
 
 	public override void Exit ()
 	{
-		anim.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
     public override void DidIn()

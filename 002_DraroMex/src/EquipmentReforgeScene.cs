@@ -101,7 +101,7 @@ public class EquipmentReforgeScene : Britero.Scene
 	
 	public override void Exit ()
 	{
-		anim.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 	
 	public override void OnBecomeTop (bool needRefresh)

@@ -134,7 +134,7 @@ public class FighterAdvance : Scene {
 	}
 	
 	public override void Exit () {
-		yr.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 	
 	public override void DidIn () {

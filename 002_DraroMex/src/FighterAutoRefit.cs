@@ -194,7 +194,7 @@ public class FighterAutoRefit : Britero.Scene
 
     override public void Exit()
     {
-        yr.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     /// <summary>

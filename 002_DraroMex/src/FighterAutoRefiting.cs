@@ -146,7 +146,7 @@ public class FighterAutoRefiting : Britero.Scene
     
     override public void Exit()
     {
-        yr.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     private void RefreshData()

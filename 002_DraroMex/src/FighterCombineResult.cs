@@ -45,7 +45,7 @@ public class FighterCombineResult : Scene {
     }
 
     public override void Exit() {
-        _transition.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public override void DidIn() {

@@ -153,7 +153,7 @@ public class FighterFuse : Scene {
     }
    
     public override void Exit() {
-        _transition.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     void AutoChooseFuseType() {
@@ -337,7 +337,7 @@ public class FighterFuse : Scene {
         if (m_fuseSparItem != null) {
             userData["fuse_spar_type"] = m_fuseSparItem.ItemKey;
         }
-        SceneManager.Instance.PushScene("FuseChooseSpar", userData: userData);
+        SceneManager.Instance.PushScene("FuseChooseSpar", data: userData);
     }
 
     void OnFuse() {
@@ -347,7 +347,7 @@ public class FighterFuse : Scene {
             UIUtils.ShowMessageBoxTwoButton(TextData.Instance["fuse_spar_if_buy"], () => {
                 Dictionary<string, object> data = new Dictionary<string, object>();
                 data["reinit"] = 1;
-                SceneManager.Instance.BackToAndChangeToScene("HomeScene", "BlackmarketBaseScene", userData: data);
+                SceneManager.Instance.BackToAndChangeToScene("HomeScene", "BlackmarketBaseScene", data: data);
             });
 
             return;
@@ -374,7 +374,7 @@ public class FighterFuse : Scene {
 
             Dictionary<string, object> userData = new Dictionary<string, object>();
             userData["fighter"] = m_fighter;
-            SceneManager.Instance.PushScene("FuseComplete", userData: userData);
+            SceneManager.Instance.PushScene("FuseComplete", data: userData);
         };
 
         HttpClient.fuseFighter(m_fighter.Id, m_fusedFighter.Id, isUseMetal, callback);

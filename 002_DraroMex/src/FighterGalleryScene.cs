@@ -101,7 +101,7 @@ public class FighterGalleryScene : Scene
 	{
 		// The "out" trigger starts the exit animation; hiding and unloading the list wait until
 		// DidOut.
-		ani.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 	
 	public override void DidIn()

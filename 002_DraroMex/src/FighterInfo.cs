@@ -221,7 +221,7 @@ public class FighterInfo : Britero.Scene
 	
 	public override void Exit ()
 	{
-		RootAnimator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 	
 	public override void DidIn()

@@ -437,7 +437,7 @@ public class FighterListScene : Scene {
 	}
 	
 	public override void Exit () {
-		yr.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 	
 	public override void DidIn () {

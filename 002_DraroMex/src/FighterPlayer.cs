@@ -185,7 +185,7 @@ public class FighterPlayer
     /// <summary>
     /// 载入攻击受伤打击时特效
     /// </summary>
-    public void PlayHurtEffect(string effectPrefabName, float duration, 
+    public void PlayHurtEffect(string effectPrefabName, float duration = 2f, 
             bool placeOnWorld = false)
     {
         // The hurt effect plays only in the flying, hurt, missile-hurt or evade states. In any
@@ -285,7 +285,7 @@ public class FighterPlayer
         }
     }
 
-    public void PlayEngineAndSmokeEffect(float duration)
+    public void PlayEngineAndSmokeEffect(float duration = 1.5f)
     {
         // 载入发动机火焰特效
         this.PlayEffect("node_e1", "eff_flame", duration);

@@ -163,7 +163,7 @@ public class FighterRefit : Scene
 
 	public override void Exit()
 	{
-		mAnimator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	/// <summary>

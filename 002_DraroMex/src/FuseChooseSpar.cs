@@ -101,7 +101,7 @@ public class FuseChooseSpar : Scene
 
 	public override void Exit()
 	{
-		mAnimator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	/// <summary>

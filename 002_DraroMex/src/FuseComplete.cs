@@ -41,7 +41,7 @@ public class FuseComplete : Scene
 
 	public override void Exit()
 	{
-		mAnimator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	/// <summary>

@@ -72,7 +72,7 @@ public class FuseList : Scene
 
 	public override void Exit()
 	{
-		mAnimator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	public override void DidIn()

@@ -71,6 +71,6 @@ public class GalleryHowToGetScene : global::Britero.Scene
 
     public override void Exit()
     {
-        m_animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

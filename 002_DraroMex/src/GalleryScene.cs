@@ -128,7 +128,7 @@ public class GalleryScene : global::Britero.Scene
 
     public override void Exit()
     {
-        m_animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
     public override void DidIn()
     {

@@ -180,7 +180,7 @@ public class GiftExchangeScene : Britero.Scene
 
 	public override void Exit()
 	{
-		yr.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 }
 
@@ -232,7 +232,7 @@ public class GiftExchangeAwardScene : Britero.Scene
 
 	public override void Exit()
 	{
-		yr.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
     /// <summary>

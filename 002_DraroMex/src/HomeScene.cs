@@ -288,7 +288,7 @@ public class HomeScene : Scene
         CinematicPlayer.Instance.Stop();
 
         UIUtils.SetMainCameraClearFlag(CameraClearFlags.SolidColor);
-        outTrigger.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public override void DidIn()

@@ -8,7 +8,7 @@ using LitJson;
 /// onFail.
 /// </summary>
 public static class HttpClient {
-    public static void getPlayerByUserCenterId(string userCenterId, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail)
+    public static void getPlayerByUserCenterId(string userCenterId, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["userCenterId"] = userCenterId;
@@ -17,7 +17,7 @@ public static class HttpClient {
     }
 
 
-    public static void createPlayer(string userCenterId, string nickName, string fighterKey, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail)
+    public static void createPlayer(string userCenterId, string nickName, string fighterKey, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["userCenterId"] = userCenterId;
@@ -28,14 +28,14 @@ public static class HttpClient {
     }
 
 
-    public static void GetPlayerByPlayerId(string playerId,HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail)
+    public static void GetPlayerByPlayerId(string playerId,HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["playerId"] = playerId;
         HttpManager.Instance.Request("getPlayerByPlayerId", request, onSuccess, onFail);
     }
 
-    public static void updatePlayerInfoNickName(string nickName, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail)
+    public static void updatePlayerInfoNickName(string nickName, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["nickName"] = nickName;
@@ -43,7 +43,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("updatePlayerInfoNickName", request, onSuccess, onFail);
     }
 
-    public static void CheckPlayerCoins(HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail)
+    public static void CheckPlayerCoins(HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         // Assigning a string key turns a fresh JsonData into an object. With no keys to assign,
@@ -55,7 +55,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("checkPlayerCoins", request, onSuccess, onFail);
     }
 
-    public static void getFirstRechargePrize(HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail) {
+    public static void getFirstRechargePrize(HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null) {
         JsonData request = new JsonData();
         // No key is assigned and the type is not set, so this request carries a JsonData that has
         // no JSON type. The methods that use SetJsonType send an empty object instead.
@@ -67,7 +67,7 @@ public static class HttpClient {
         string destroyedFighterId,
         int fuseType,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["updatedFighterId"] = updatedFighterId;
@@ -78,7 +78,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("fuseFighter", request, onSuccess, onFail);
     }
 
-    public static void RefitFighterPreview(string refitFighterId,int refitType,int refitCountType,HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail)
+    public static void RefitFighterPreview(string refitFighterId,int refitType,int refitCountType,HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["refitFighterId"] = refitFighterId;
@@ -87,7 +87,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("refitFighterPreview", request, onSuccess, onFail);
     }
 
-    public static void RefitFighterConfirm(string refitFighterId,HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail)
+    public static void RefitFighterConfirm(string refitFighterId,HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["refitFighterId"] = refitFighterId;
@@ -97,7 +97,7 @@ public static class HttpClient {
     public static void combineFighter(
         string combineFighterMaterialId,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["combineFighterMaterialId"] = combineFighterMaterialId;
@@ -107,7 +107,7 @@ public static class HttpClient {
     public static void advanceFighter(
         string advanceFighterMaterialId,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["advanceFighterMaterialId"] = advanceFighterMaterialId;
@@ -118,7 +118,7 @@ public static class HttpClient {
         string updatedMissileId,
         JsonData destroyedMissileIdList,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["updatedMissileId"] = updatedMissileId;
@@ -132,7 +132,7 @@ public static class HttpClient {
         string updatedEquipmentId,
         int enhanceType,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["updatedEquipmentId"] = updatedEquipmentId;
@@ -143,7 +143,7 @@ public static class HttpClient {
     public static void MeltEquipment(
         JsonData destroyedEquipmentIdList,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         // Same rule as UpgradeMissile: destroyedEquipmentIdList must already be the array the
@@ -156,7 +156,7 @@ public static class HttpClient {
         string updatedEquipmentId,
         int reforgeType,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["updatedEquipmentId"] = updatedEquipmentId;
@@ -168,7 +168,7 @@ public static class HttpClient {
         string updatedLineupSlotId,
         string updatedFighterId,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["updatedLineupSlotId"] = updatedLineupSlotId;
@@ -183,7 +183,7 @@ public static class HttpClient {
         string updatedLineupSlotId,
         string updatedMissile2Id,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["updatedLineupSlotId"] = updatedLineupSlotId;
@@ -195,7 +195,7 @@ public static class HttpClient {
         string updatedLineupSlotId,
         string updatedMissile3Id,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["updatedLineupSlotId"] = updatedLineupSlotId;
@@ -207,7 +207,7 @@ public static class HttpClient {
         string updatedLineupSlotId,
         string updatedCannonId,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["updatedLineupSlotId"] = updatedLineupSlotId;
@@ -219,7 +219,7 @@ public static class HttpClient {
         string updatedLineupSlotId,
         string updatedCoatId,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["updatedLineupSlotId"] = updatedLineupSlotId;
@@ -231,7 +231,7 @@ public static class HttpClient {
         string updatedLineupSlotId,
         string updatedArmorId,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["updatedLineupSlotId"] = updatedLineupSlotId;
@@ -247,7 +247,7 @@ public static class HttpClient {
         string updatedCoatId,
         string updatedArmorId,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         // All five equipment keys are sent together with the slot id under the same action as the
@@ -265,7 +265,7 @@ public static class HttpClient {
         string swapLineupSlotId1,
         string swapLineupSlotId2,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["swapLineupSlotId1"] = swapLineupSlotId1;
@@ -275,7 +275,7 @@ public static class HttpClient {
 
     public static void ActiveNextWingPosition(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         // This is the only call here that passes null as the request instead of a JsonData.
         HttpManager.Instance.Request("activeNextWingPosition", null, onSuccess, onFail);
@@ -285,7 +285,7 @@ public static class HttpClient {
         string updatedFighterId,
         int updatedWingPositionIndex,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["updatedFighterId"] = updatedFighterId;
@@ -299,7 +299,7 @@ public static class HttpClient {
         JsonData destroyedFighterIdList,
         JsonData destroyedFighterMaterialIdList,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["updatedResearchId"] = updatedResearchId;
@@ -314,7 +314,7 @@ public static class HttpClient {
         int draftType,
         int draftTimes,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["draftType"] = draftType;
@@ -328,7 +328,7 @@ public static class HttpClient {
         string itemKey,
         int count,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["itemKey"] = itemKey;
@@ -340,7 +340,7 @@ public static class HttpClient {
     public static void useGiftPackage(
         string giftPackageId,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["giftPackageId"] = giftPackageId;
@@ -350,7 +350,7 @@ public static class HttpClient {
     public static void UsePveEnergyItem(
         string itemTypeId,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["itemTypeId"] = itemTypeId;
@@ -360,7 +360,7 @@ public static class HttpClient {
     public static void UsePvpEnergyItem(
         string itemTypeId,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["itemTypeId"] = itemTypeId;
@@ -369,7 +369,7 @@ public static class HttpClient {
 
     public static void UsePvpBadge(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -380,7 +380,7 @@ public static class HttpClient {
         string chestId,
         int type,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["chestId"] = chestId;
@@ -392,7 +392,7 @@ public static class HttpClient {
         string levelKey,
         int multi,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["levelKey"] = levelKey;
@@ -404,7 +404,7 @@ public static class HttpClient {
     public static void ResetDailyAttackCount(
         string levelKey,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["levelKey"] = levelKey;
@@ -413,7 +413,7 @@ public static class HttpClient {
 
     public static void ResetMultiAttackColdDown(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -423,7 +423,7 @@ public static class HttpClient {
     public static void GetPveEnergyReward(
         string chapterKey, 
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["chapterKey"] = chapterKey;
@@ -432,7 +432,7 @@ public static class HttpClient {
 
     public static void GetPvpInfo(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -442,7 +442,7 @@ public static class HttpClient {
     public static void GetPvpPlayerDataAndResult(
         int defenderRank,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         // The opponent is chosen by rank number, not by player id.
@@ -453,7 +453,7 @@ public static class HttpClient {
     public static void BuyPvpItem(
         string itemId,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["itemId"] = itemId;
@@ -462,7 +462,7 @@ public static class HttpClient {
 
     public static void GetPlayerBloodWarState(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -471,7 +471,7 @@ public static class HttpClient {
 
     public static void StartBloodWar(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -481,7 +481,7 @@ public static class HttpClient {
     public static void GetBloodWarBattleResult(
         int enemyIndex,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["enemyIndex"] = enemyIndex;
@@ -491,7 +491,7 @@ public static class HttpClient {
     public static void GetBloodWarAttributeUpgrade(
         int index,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["index"] = index;
@@ -500,7 +500,7 @@ public static class HttpClient {
 
     public static void GetBloodWarReward(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -510,7 +510,7 @@ public static class HttpClient {
     public static void GetBloodWarFirstAttributeUpgrade(
         int index,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["index"] = index;
@@ -519,14 +519,14 @@ public static class HttpClient {
 
     public static void GetBloodWarRanking(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
         HttpManager.Instance.Request("getBloodWarRanking", request, onSuccess, onFail);
     }
 
-    public static void GetFragmentSelf(HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail)
+    public static void GetFragmentSelf(HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -534,7 +534,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("getFragmentSelf", request, onSuccess, onFail);
     }
 
-    public static void GetFragmentOwner(string sourceId, string typeId, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail)
+    public static void GetFragmentOwner(string sourceId, string typeId, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["sourceId"] = sourceId;
@@ -548,7 +548,7 @@ public static class HttpClient {
         string typeId,
         string lootPlayerId,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["sourceId"] = sourceId;
@@ -567,7 +567,7 @@ public static class HttpClient {
         int npcLevel,
         int type,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["sourceId"] = sourceId;
@@ -585,7 +585,7 @@ public static class HttpClient {
         string combineTarType,
         int type,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["combineTarType"] = combineTarType;
@@ -596,7 +596,7 @@ public static class HttpClient {
 
     public static void GetAllOilField(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -608,7 +608,7 @@ public static class HttpClient {
         string ownerId,
         int costCoin,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["oilFieldId"] = oilFieldId;
@@ -622,7 +622,7 @@ public static class HttpClient {
         string oilFieldId,
         int costCoin,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["oilFieldId"] = oilFieldId;
@@ -633,7 +633,7 @@ public static class HttpClient {
     public static void CancelOilField(
         string oilFieldId,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["oilFieldId"] = oilFieldId;
@@ -642,7 +642,7 @@ public static class HttpClient {
 
     public static void GetOilFieldReport(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -651,7 +651,7 @@ public static class HttpClient {
 
     public static void OilPriceHistory(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -661,7 +661,7 @@ public static class HttpClient {
     public static void SellOil(
         int cliPrice,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         // The client sends the price it saw as cliPrice.
@@ -671,7 +671,7 @@ public static class HttpClient {
 
     public static void PreWorldBossInfo(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -680,7 +680,7 @@ public static class HttpClient {
 
     public static void RefreshWorldBossInfo(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -690,7 +690,7 @@ public static class HttpClient {
     public static void AtkWorldBoss(
         int atkType,
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["atkType"] = atkType;
@@ -699,14 +699,14 @@ public static class HttpClient {
 
     public static void GetLastBattleInfo(
         HttpManager.SuccessHandler onSuccess,
-        HttpManager.FailHandler onFail)
+        HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
         HttpManager.Instance.Request("getLastBattleInfo", request, onSuccess, onFail);
     }
 
-    public static void UpdateClientFlag(int flag, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail)
+    public static void UpdateClientFlag(int flag, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["flag"] = flag;
@@ -717,7 +717,7 @@ public static class HttpClient {
     }
 
 
-    public static void GetPveRanking(HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail)
+    public static void GetPveRanking(HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -725,7 +725,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("getPveRanking", request, onSuccess, onFail);
     }
 
-    public static void GetTaskScore(int type, HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail)
+    public static void GetTaskScore(int type, HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["type"] = type;
@@ -733,7 +733,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("getTaskScore", request, onSuccess, onFail);
     }
 
-    public static void GetTaskAward(int awardIndex,HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail)
+    public static void GetTaskAward(int awardIndex,HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["awardIndex"] = awardIndex;
@@ -741,7 +741,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("getTaskAward", request, onSuccess, onFail);
     }
 
-    public static void GetAwardWithCode(string code, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail)
+    public static void GetAwardWithCode(string code, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["code"] = code;
@@ -749,7 +749,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("getAwardWithCode", request, onSuccess, onFail);
     }
 
-    public static void GetPveEnergy(HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail)
+    public static void GetPveEnergy(HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -757,7 +757,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("getPveEnergy", request, onSuccess, onFail);
     }
 
-    public static void SignIn(HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail)
+    public static void SignIn(HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -765,7 +765,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("signIn", request, onSuccess, onFail);
     }
 
-    public static void GetLevelUpBonus(HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail)
+    public static void GetLevelUpBonus(HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -773,7 +773,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("getLevelUpBonus", request, onSuccess, onFail);
     }
 
-    public static void GetUserRegisterBonus(HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail)
+    public static void GetUserRegisterBonus(HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request.SetJsonType(JsonType.Object);
@@ -781,7 +781,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("getUserRegisterBonus", request, onSuccess, onFail);
     }
 
-    public static void GetMailAward(string mailId, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail)
+    public static void GetMailAward(string mailId, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         request["mailId"] = mailId;
@@ -789,7 +789,7 @@ public static class HttpClient {
         HttpManager.Instance.Request("getMailAward", request, onSuccess, onFail);
     }
 
-    public static void SetMailReadStatus(string mailIdList, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail)
+    public static void SetMailReadStatus(string mailIdList, HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         // mailIdList is a single string, not a JSON array, unlike the list parameters taken as
@@ -800,7 +800,7 @@ public static class HttpClient {
     }
     
 
-    public static void BattleDebug(string debugLog,HttpManager.SuccessHandler onSuccess,HttpManager.FailHandler onFail)
+    public static void BattleDebug(string debugLog,HttpManager.SuccessHandler onSuccess = null,HttpManager.FailHandler onFail = null)
     {
         JsonData request = new JsonData();
         // The debug log is sent as one string field, with the same false argument as

@@ -109,7 +109,7 @@ public class ItemPackScene : Scene
 
 	public override void Exit()
 	{
-		m_animator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	public override void OnLostTop(bool isHide)

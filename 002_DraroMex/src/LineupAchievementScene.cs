@@ -176,7 +176,7 @@ public class LineupAchievementInformationScene : Scene
 
 	public override void Exit()
 	{
-		m_animator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 }
 /// <summary>

@@ -161,7 +161,7 @@ public class LineupBaseScene : Scene {
     }
 
     public override void Exit () {
-        yr.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
     #endregion
 

@@ -79,7 +79,7 @@ public class LineupEquipmentSelectScene : Scene {
     }
 
     public override void Exit () {
-        yr.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public override void DidOut () {

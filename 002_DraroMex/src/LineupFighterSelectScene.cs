@@ -111,7 +111,7 @@ public class LineupFighterSelectScene : Scene
 
     public override void Exit()
     {
-        mAnimator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     /// <summary>

@@ -90,7 +90,7 @@ public class LineupMissileSelectScene : Britero.Scene
 
     public override void Exit()
     {
-        yr.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public override void DidOut()

@@ -46,7 +46,7 @@ public class LoginScene : Scene
 
     public override void Exit()
     {
-        SceneAnimator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     private void OnLogin()

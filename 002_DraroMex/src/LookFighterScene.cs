@@ -43,7 +43,7 @@ public class LookFighterScene : global::Britero.Scene
         // animation starts.
         CinematicPlayer.Instance.Stop();
         UIUtils.SetMainCameraClearFlag( CameraClearFlags.SolidColor );
-        m_animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
     public override void DidIn()
     {

@@ -102,7 +102,7 @@ public class LootFragmentBaseScene : Scene
 
     public override void Exit()
     {
-        animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     /// <summary>

@@ -91,6 +91,6 @@ public class LootFragmentCombineSuccessScene : Scene
 
     public override void Exit()
     {
-        animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

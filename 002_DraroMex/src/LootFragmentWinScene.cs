@@ -2,10 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Britero;
-using Britero.Mathf;
 using Britero.Core;
 using LitJson;
-using Britero.UI;
 
 public class LootFragmentWinScene : Scene
 {
@@ -108,7 +106,7 @@ public class LootFragmentWinScene : Scene
 	public override void Exit()
 	{
 		// yr is not declared here; the exit is driven by an "out" trigger on it.
-		yr.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	/// <summary>

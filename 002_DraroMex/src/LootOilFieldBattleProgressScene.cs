@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Britero;
 using Britero.Core;
 using LitJson;
-using Britero.UI;
 
 public class LootOilFieldBattleProgressScene : Scene
 {
@@ -90,7 +89,7 @@ public class LootOilFieldBattleProgressScene : Scene
 	// exit current scene
 	public override void Exit()
 	{
-		yr.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	/// <summary>

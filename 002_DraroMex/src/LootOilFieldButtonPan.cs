@@ -4,8 +4,6 @@ using UnityEngine.Events;
 using Britero;
 using Britero.Core;
 using LitJson;
-using Britero.UI;
-using Britero.Mathf;
 
 public class LootOilFieldButtonPan
 {

@@ -53,7 +53,7 @@ public class LootOilFieldInformationScene : Scene {
 	}
 
 	public override void Exit() {
-		mAnimator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 	
 	public void RefreshData(JsonData oilFieldData) {

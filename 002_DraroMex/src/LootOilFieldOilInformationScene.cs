@@ -79,7 +79,7 @@ public class LootOilFieldOilInformationScene : Scene {
 	}
 
 	public override void Exit() {
-		mAnimator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	public void RefreshData(JsonData oilHistoryPriceList, int nextUpdateIndex) {

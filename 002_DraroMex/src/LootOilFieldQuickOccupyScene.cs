@@ -10,7 +10,7 @@ using LitJson;
 /// Popup offering three consecutive oil-field tiers; the chosen tier goes back through the caller's
 /// callback on confirm.
 /// </summary>
-public class LootOilFieldQuickOccupyScene : Scene
+public class LootOilFieldQuickOccupyScene : Britero.Scene
 {
     private GameObject m_holderOilFieldButton;
     private Button m_btnCancel;
@@ -124,6 +124,6 @@ public class LootOilFieldQuickOccupyScene : Scene
 
     public override void Exit()
     {
-        m_animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

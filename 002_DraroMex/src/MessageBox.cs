@@ -56,7 +56,7 @@ public class MessageBox : Britero.Scene
 		
 	public override void Exit()
 	{
-		yr.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	public override void DidIn()

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using Britero;
 
 public class MessageBoxHelp : Britero.Scene
 {
@@ -46,6 +47,6 @@ public class MessageBoxHelp : Britero.Scene
 
 	public override void Exit()
 	{
-		yr.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using Britero;
 
 public class MessageBoxHelpRadar : Britero.Scene
 {
@@ -31,6 +32,6 @@ public class MessageBoxHelpRadar : Britero.Scene
 
 	public override void Exit()
 	{
-		yr.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 }

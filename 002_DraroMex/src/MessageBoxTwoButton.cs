@@ -47,6 +47,6 @@ public class MessageBoxTwoButton : Britero.Scene
 
 	public override void Exit()
 	{
-		yr.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 }

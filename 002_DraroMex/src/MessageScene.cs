@@ -138,7 +138,7 @@ public class MessageScene : Scene {
             HttpClient.SetMailReadStatus(mailIds, successHandler, null);
         }
 
-        mWindowAnim.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public override void DidIn()

@@ -178,6 +178,6 @@ public class MessageUnlock : Scene
     /// </summary>
     public override void Exit()
     {
-        Animator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

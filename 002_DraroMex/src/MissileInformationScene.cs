@@ -166,7 +166,7 @@ public class MissileInformationScene : Scene
     // 离开场景
     public override void Exit()
     {
-        sm.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     // 失去Top

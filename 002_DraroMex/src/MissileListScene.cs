@@ -78,7 +78,7 @@ public class MissileListScene : Scene
     // 离开场景
     public override void Exit()
     {
-        sm.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     /// <summary>

@@ -106,7 +106,7 @@ public class MissileSelectScene : Scene
     // 离开场景
     public override void Exit()
     {
-        sm.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public override void DidOut()

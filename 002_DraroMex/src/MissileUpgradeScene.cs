@@ -99,7 +99,7 @@ public class MissileUpgradeScene : Britero.Scene {
 	}
 
 	public override void Exit() {
-		m_localMonobehavior.Animator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	/// <summary>

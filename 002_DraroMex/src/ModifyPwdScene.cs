@@ -47,7 +47,7 @@ public class ModifyPwdScene : Scene
 
     public override void Exit()
     {
-        SceneAnimator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public override void DidIn()

@@ -104,6 +104,6 @@ public class NoticeScene : Scene {
         m_webView.Stop();
         m_webView.Hide();
         
-        mWindowAnim.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

@@ -47,7 +47,7 @@ public class RegisterScene : Scene
 
     public override void Exit()
     {
-        SceneAnimator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public override void DidIn()

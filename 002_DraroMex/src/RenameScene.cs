@@ -50,7 +50,7 @@ public class RenameScene : Scene
 
 	public override void Exit()
 	{
-		m_animator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	public override void DidIn()

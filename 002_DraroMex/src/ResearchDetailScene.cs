@@ -140,7 +140,7 @@ public class ResearchDetailScene : Scene
 
 	public override void Exit()
 	{
-		AnimationController.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	public override void DidOut()

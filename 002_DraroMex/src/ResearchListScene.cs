@@ -56,7 +56,7 @@ public class ResearchListScene : Scene {
 
 	public override void Exit()
 	{
-		AnimationController.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 
 	/////////////////////////// functions ////////////////////////////

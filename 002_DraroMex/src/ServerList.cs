@@ -35,7 +35,7 @@ public class ServerList : Scene
 
     public override void Exit()
     {
-        SceneAnimator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public override void DidIn()

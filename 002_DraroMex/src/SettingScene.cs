@@ -97,7 +97,7 @@ public class SettingScene : Scene {
             PlayerPrefs.Save();
         }
 
-        mWindowAnim.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     /// <summary>

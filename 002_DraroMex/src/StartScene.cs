@@ -91,7 +91,7 @@ public class StartScene : Scene
 
     public override void Exit()
     {
-        SceneAnimator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 
     public override void DidIn()

@@ -31,6 +31,6 @@ public class TutorialBaseScene : Britero.Scene
     /// </summary>
     public override void Exit()
     {
-        RootAnimator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

@@ -180,6 +180,6 @@ public class TutorialChooseFirstFighterScene : Britero.Scene
 
     public override void Exit()
     {
-        RootAnimator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
-using SuperSDK;
 
 /// <summary>
 /// Screen where the player names their force and the player is created on the server.

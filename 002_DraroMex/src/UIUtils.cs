@@ -657,7 +657,7 @@ public static class UIUtils
 	/**
 	 * @Brief: 获取是否有武将可以上阵
 	*/
-	public static bool CheckUsableFighter(bool isShow)
+	public static bool CheckUsableFighter(bool isShow = false)
 	{
 		PlayerFighters playerFighters = GameData.Instance.CurrentPlayerData.mPlayerFighters;
 		List<Fighter> fighterList = playerFighters.Fighters;
@@ -770,7 +770,7 @@ public static class UIUtils
 	 * @Brief: 进入各项玩法
 	 * type 是否进入子级页面. 0 - 二级分页面; 1 - 一级主页面的子页面 
 	 */
-	public static void EnterArena(Scene scene, int type)
+	public static void EnterArena(Scene scene, int type = 0)
 	{
 		if (!CheckLevelUnlocked(scene, DataMgr.LevelUnlockType.Arena)) {
 			return;
@@ -794,7 +794,7 @@ public static class UIUtils
 		});
 	}
 	
-	public static void EnterBloodWar(Scene scene, int type)
+	public static void EnterBloodWar(Scene scene, int type = 0)
 	{
 		if (!CheckLevelUnlocked(scene, DataMgr.LevelUnlockType.BloodWar)) {
 			return;
@@ -819,7 +819,7 @@ public static class UIUtils
 		});
 	}
 	
-	public static void EnterWorldBoss(Scene scene, int type)
+	public static void EnterWorldBoss(Scene scene, int type = 0)
 	{
 		if (!CheckLevelUnlocked(scene, DataMgr.LevelUnlockType.WorldBoss)) {
 			return;
@@ -859,7 +859,7 @@ public static class UIUtils
 		});
 	}
 	
-	public static void EnterLootFragment(Scene scene, int type)
+	public static void EnterLootFragment(Scene scene, int type = 0)
 	{
 		if (!CheckLevelUnlocked(scene, DataMgr.LevelUnlockType.LootFragment)) {
 			return;
@@ -881,7 +881,7 @@ public static class UIUtils
 		});
 	}
 	
-	public static void EnterLootOilField(Scene Scene, int type)
+	public static void EnterLootOilField(Scene Scene, int type = 0)
 	{
 		if(!CheckLevelUnlocked(Scene, DataMgr.LevelUnlockType.LootOil)){
 			return;
@@ -903,7 +903,7 @@ public static class UIUtils
 		});
 	}
 	
-	public static void EnterResearch(Scene scene, int type)
+	public static void EnterResearch(Scene scene, int type = 0)
 	{
 		if (!CheckReasearchUnlock(scene)) {
 			return;

@@ -50,6 +50,6 @@ public class WorldBossAwardScene : Britero.Scene
     /// </summary>
     public override void Exit()
     {
-        RootAnimator.SetTrigger("out");
+        m_anim.SetTrigger("out");
     }
 }

@@ -153,7 +153,7 @@ public class WorldBossRankingScene : Scene
 	
 	public override void Exit()
 	{
-		Animator.SetTrigger("out");
+		m_anim.SetTrigger("out");
 	}
 	
 	private void DisableAll()

@@ -153,7 +153,7 @@ namespace Britero
 	        m_prefabNames.Clear ();
 	    }
 		
-		protected void CreateFromPrefab (GameObject parent, string name)
+		protected GameObject CreateFromPrefab (GameObject parent, string name)
 		{
 			UnityEngine.Object prefabObj = PrefabManager.Instance.GetPrefab (name);
 			if ( prefabObj != null )
@@ -179,6 +179,7 @@ namespace Britero
 			}
 			if ( RootObject != null )
 				replaceText ( RootObject.transform );
+			return RootObject;
 		}
 
 		public GameObject InstantiatePrefab ( GameObject parent, string prefabName, bool isNeedReplaceText = true )

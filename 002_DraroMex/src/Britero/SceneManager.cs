@@ -309,9 +309,9 @@ namespace Britero
 
 			if ( m_pushHistroy.Count > 0 ) 
 			{
-				SceneHistroy histroy = m_pushHistroy.Peek();
+				SceneHistroy topHistroy = m_pushHistroy.Peek();
 				// Pushing the pop-up already on top is ignored and returns null.
-				if ( histroy.sceneClassName.Equals(sceneClassName) )
+				if ( topHistroy.sceneClassName.Equals(sceneClassName) )
 				{
 					return null;
 				}
