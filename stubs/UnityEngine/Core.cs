@@ -114,7 +114,8 @@ namespace UnityEngine
 			if (c is Behaviour b && activeInHierarchy) b.Activate();
 			return c;
 		}
-		static bool Auto(Type t) { return t.Assembly == typeof(GameObject).Assembly && !t.IsAbstract && t != typeof(Transform) && typeof(Component).IsAssignableFrom(t); }
+		// Component types a prefab lookup may add: the stand-in's own concrete ones, not the base classes.
+		static bool Auto(Type t) { return t.Assembly == typeof(GameObject).Assembly && !t.IsAbstract && typeof(Component).IsAssignableFrom(t) && !new[] { typeof(Component), typeof(Transform), typeof(Behaviour), typeof(MonoBehaviour), typeof(EventSystems.UIBehaviour) }.Contains(t); }
 		public Component GetComponent(Type t)
 		{
 			var c = comps.FirstOrDefault(x => t.IsInstanceOfType(x));
@@ -129,7 +130,11 @@ namespace UnityEngine
 			return c;
 		}
 		public T[] GetComponents<T>() { return comps.OfType<T>().ToArray(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+		public T GetComponentInChildren<T>(bool includeInactive = false)
+		{
+			var c = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+			return c == null && Grows && Auto(typeof(T)) ? GetComponent<T>() : c;
+		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			return Tree().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.comps.OfType<T>()).ToArray();
@@ -193,6 +198,7 @@ namespace UnityEngine
 			if (v == null) return null;
 			if (map.TryGetValue(v, out var m)) return m;
 			if (v is Events.UnityEventBase e) return e.CopyPersistent();
+			if (v is EventSystems.EventTrigger.Entry en) return new EventSystems.EventTrigger.Entry { eventID = en.eventID };
 			if (v is Array a) { var n = (Array)a.Clone(); for (int i = 0; i < n.Length; i++) n.SetValue(CopyValue(a.GetValue(i), map), i); return n; }
 			if (v is IList l && v.GetType().IsGenericType) { var n = (IList)Activator.CreateInstance(v.GetType()); foreach (var x in l) n.Add(CopyValue(x, map)); return n; }
 			return v;

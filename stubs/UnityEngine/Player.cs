@@ -31,6 +31,7 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.time += Time.deltaTime;
+			Time.unscaledTime += Time.unscaledDeltaTime;
 			var bs = Live();
 			foreach (var b in bs) if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; b.Message("Start"); }
 			foreach (var b in bs) if (b.started && b.isActiveAndEnabled) b.Message("Update");

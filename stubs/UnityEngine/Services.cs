@@ -141,7 +141,7 @@ namespace UnityEngine
 		internal Dictionary<string, string[]> states = new Dictionary<string, string[]>();
 		[NonSerialized] string m_state, m_msg;
 		[NonSerialized] int m_due;
-		Dictionary<string, object> m_params = new Dictionary<string, object>();
+		[NonSerialized] Dictionary<string, object> m_params = new Dictionary<string, object>();
 		public float speed = 1;
 		public bool applyRootMotion;
 		public RuntimeAnimatorController runtimeAnimatorController;
@@ -235,12 +235,12 @@ namespace UnityEngine
 		public static void UnloadAsset(Object o) { }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 
-		// A prefab is built from its view in PrefabViews.json (the "default" view applies to every prefab); lookups grow it.
+		// A prefab is built from its views in PrefabViews.json ("default", then its path; "dir/name*" matches by prefix); lookups grow it.
 		static GameObject Prefab(string path)
 		{
 			if (s_views == null) { var f = Path.Combine(Root, "PrefabViews.json"); s_views = File.Exists(f) ? JsonMapper.ToObject(File.ReadAllText(f)) : new JsonData(); s_views.SetJsonType(JsonType.Object); }
 			var g = new GameObject(Path.GetFileName(path), true) { grows = true };
-			foreach (var v in new[] { "default", path })
+			foreach (var v in s_views.Keys.Where(k => k == path || k.EndsWith("*") && path.StartsWith(k.TrimEnd('*'))).Prepend("default"))
 			{
 				if (!s_views.ContainsKey(v)) continue;
 				foreach (var node in s_views[v].Keys)
@@ -297,7 +297,7 @@ namespace UnityEngine
 		// The game's saved files live in a folder under the user's home; a test may point it elsewhere.
 		public static string persistentDataPath
 		{
-			get { return s_data ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".draromex"); }
+			get { return s_data ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile, Environment.SpecialFolderOption.DoNotVerify), ".draromex"); }
 			set { s_data = value; PlayerPrefs.Reset(); }
 		}
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
@@ -323,8 +323,8 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static float deltaTime { get { return 1f / 30 * timeScale; } }
 		public static float unscaledDeltaTime { get { return 1f / 30; } }
-		public static float unscaledTime { get { return time; } }
-		public static float realtimeSinceStartup { get { return time; } }
+		public static float unscaledTime { get; internal set; }
+		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float timeSinceLevelLoad { get { return time; } }
 		public static float fixedDeltaTime { get; set; } = .02f;
 		public static float timeScale { get; set; } = 1;

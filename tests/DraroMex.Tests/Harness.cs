@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DraroMex.Tests
+{
+	// One game, as the player program starts it, against the stand-in servers started in this process.
+	public static class Harness
+	{
+		public static int Port;
+		static int s_users;
+
+		public static void Start()
+		{
+			if (Port != 0) return;
+			var l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start(); Port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+			Servers.Program.Start(new[] { Port.ToString() });
+			Application.persistentDataPath = Directory.CreateTempSubdirectory("draromex").FullName;
+			Program.BuildMainScene($"http://127.0.0.1:{Port}/app/");
+			Player.Settle();
+		}
+
+		// Runs typed commands as the player program does; returns what they printed.
+		public static string Do(params string[] commands)
+		{
+			Start();
+			return string.Concat(commands.Select(Player.Execute));
+		}
+
+		public static string Screen() => Player.Execute("screen");
+
+		// The text shown on the first active object of that name, or null.
+		public static string Text(string name) => Player.Find(name)?.GetComponent<UnityEngine.UI.Text>()?.text;
+
+		// Back at the start screen with no session, as after a logout.
+		public static void ToStart()
+		{
+			Start();
+			Game.Instance.ExitToServerList();
+			Player.Settle();
+		}
+
+		// A new account registered through RegisterScene; the start screen then shows it logged in.
+		public static string Register()
+		{
+			ToStart();
+			string user = "user" + Environment.ProcessId + "_" + ++s_users;
+			Do("click btn_login", "click btn_register", "type input_name " + user, "type input_pwd secret1",
+				"type input_pwd2 secret1", "type input_mail a@b.c", "click btn_confirm", "click btn_confirm");
+			return user;
+		}
+
+		// A new player that has passed the intro, chosen a fighter, named its force and played the first battle.
+		public static string NewPlayer()
+		{
+			string user = Register();
+			string nick = "P" + s_users;
+			Do("click btn_enter", "click tutorial_choose_first_fighter_cell(Clone)#2", "click btn_confirm",
+				"type input_name " + nick, "click btn_confirm", "wait 200");
+			Assert.True(Player.Find("HomePage(Clone)") != null, Screen());
+			return nick;
+		}
+	}
+}

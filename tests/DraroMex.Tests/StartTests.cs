@@ -1,0 +1,30 @@
+using UnityEngine;
+using Xunit;
+using static DraroMex.Tests.Harness;
+
+namespace DraroMex.Tests
+{
+	// J01, J03, J06, J07 (to createPlayer), J09: from Game.Start to the home screen.
+	public class StartTests
+	{
+		[Fact]
+		public void BootShowsStartScreenWithTheServerFromAppCenter()
+		{
+			ToStart();
+			Assert.NotNull(Player.Find("btn_enter"));
+			Assert.Equal("1: 127.0.0.1", Text("txt_server_name"));
+		}
+
+		[Fact]
+		public void NewUserRegistersEntersAndCreatesPlayerThroughTheIntro()
+		{
+			string user = Register();
+			Assert.Equal(user, Text("txt_user_name"));
+			Do("click btn_enter", "click tutorial_choose_first_fighter_cell(Clone)#2", "click btn_confirm", "type input_name A", "click btn_confirm");
+			Assert.Equal(TextData.Instance["nickname_rule"], Text("txt_content"));
+			string o = Do("click btn_confirm", "type input_name Newbie", "click btn_confirm", "wait 200");
+			Assert.True("Newbie" == Text("txt_name"), o + Screen());
+			Assert.Equal("1", Text("txt_level"));
+		}
+	}
+}
