@@ -102,6 +102,7 @@ static class T
     {
         for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
             if (Directory.Exists(Path.Combine(d.FullName, "002_DraroMex", "Resources"))) return Path.Combine(d.FullName, "002_DraroMex", "Resources");
+        if (Directory.Exists(Path.Combine(AppContext.BaseDirectory, "Resources"))) return Path.Combine(AppContext.BaseDirectory, "Resources");
         throw new Exception("002_DraroMex/Resources not found; pass --resources DIR");
     }
 

@@ -67,5 +67,16 @@ namespace DraroMex.Tests
 			Assert.True(Player.Find("HomePage(Clone)") != null, Screen());
 			return nick;
 		}
+
+		// The stand-in server's state of a player, for a test's set-up (level, coins, items...).
+		internal static Servers.P Server(string nick) => Servers.Game.Players.Values.First(p => Servers.J.S(p.Info["nickName"]) == nick);
+
+		// Enters again from the start screen with the saved login, so the client reloads the player from the server.
+		public static void Reenter()
+		{
+			ToStart();
+			Do("click btn_enter");
+			Assert.True(Player.Find("HomePage(Clone)") != null, Screen());
+		}
 	}
 }
