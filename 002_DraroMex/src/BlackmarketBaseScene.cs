@@ -325,15 +325,23 @@ public class BlackmarketBaseScene : Scene
 		}
 	}
 
-	/// <summary>
-	/// Turning this tab on only shows a prompt. It does not set m_currentTab, the toggle state or
-	/// the panel.
-	/// </summary>
 	private void OnTabRecharge(bool isOn)
 	{
 		if(isOn)
 		{
-			UIUtils.ShowPrompt (this, "recharge_close");
+			m_currentTab = TabType.RECHARGE;
+			m_toggleRecharge.isOn = isOn;
+			m_strRecharge.color = Color.black;
+
+			DisableAllButton ();
+
+			DisableAllPan();
+			if (m_blackmarketRechargePan == null) {
+				m_blackmarketRechargePan = new BlackmarketRechargePan ();
+				m_blackmarketRechargePan.Create (this);
+			}
+			m_blackmarketRechargePan.RefreshData ();
+			m_blackmarketRechargePan.SetActive (true);
 		}
 		else
 		{

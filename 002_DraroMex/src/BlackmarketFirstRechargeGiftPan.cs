@@ -50,7 +50,11 @@ public class BlackmarketFirstRechargeGiftPan {
         // Calling this again adds cells and a click action once more.
         Scene.AddButtonAction(m_btnGet, delegate()
         {
-            callback();
+            HttpClient.getFirstRechargePrize(delegate(LitJson.JsonData data)
+            {
+                GameData.Instance.CurrentPlayerData.UpdateAll(data);
+                callback();
+            });
         }, true);
     }
 

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 
 /// <summary>
-/// Popup showing how many coins are missing; both buttons just close it.
+/// Popup showing how many coins are missing; recharge opens the recharge tab, cancel closes it.
 /// </summary>
 public class BlackmarketNeedMoreCoinsScene : Scene {
 	private Text m_txtCoins;
@@ -28,6 +28,7 @@ public class BlackmarketNeedMoreCoinsScene : Scene {
 
     	AddButtonAction(m_btnRecharge, () => {
     		SceneManager.Instance.PopScene();
+    		((BlackmarketBaseScene)SceneManager.Instance.CurrentScene).ChangeTab(BlackmarketBaseScene.TabType.RECHARGE);
     	}, true);
     	
     	AddButtonAction(m_btnCancel, () => {

@@ -61,6 +61,7 @@ public class BlackmarketRechargeCellPan
 				if (result == SuperSDKPayAction.PaySuccess)
 				{
 					HttpClient.CheckPlayerCoins((LitJson.JsonData data) => {
+						GameData.Instance.CurrentPlayerData.UpdateAll(data);
 			            UIUtils.ShowMessageBox(TextData.Instance["pay_success"], "OK");
 			            callback();
 					});

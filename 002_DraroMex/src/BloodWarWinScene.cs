@@ -79,11 +79,11 @@ public class BloodWarWinScene : Scene
 			// Shows the star count times the battle number, e.g. 2 stars in the third battle
 			// (index 2) gives "2x3".
 			m_txtGetStarNumber.text = result + "x" + (battleIndex + 1);
-			// Battles remaining in the current block of 5, counting the current one: level 1 gives
-			// 5, level 5 gives 1, level 6 gives 5 again.
-			m_txtAttributeUpdateInfo.text = string.Format (TextData.Instance ["attribute_update_info"], 5 - ((playerBloodWarState.BattleLevelCurrent - 1) % 5));
-			// Same countdown over blocks of 3: level 1 gives 3, level 3 gives 1, level 4 gives 3.
-			m_txtRewardInfo.text = string.Format (TextData.Instance ["reward_info"], 3 - ((playerBloodWarState.BattleLevelCurrent - 1) % 3));
+			// Battles remaining in the current block of 3, counting the current one: level 1 gives
+			// 3, level 3 gives 1, level 4 gives 3 again.
+			m_txtAttributeUpdateInfo.text = string.Format (TextData.Instance ["attribute_update_info"], 3 - ((playerBloodWarState.BattleLevelCurrent - 1) % 3));
+			// Same countdown over blocks of 5 (the reward group of BloodWarGetAwardScene).
+			m_txtRewardInfo.text = string.Format (TextData.Instance ["reward_info"], 5 - ((playerBloodWarState.BattleLevelCurrent - 1) % 5));
 
 			// stars image
 			for (int i = 0; i < m_imgStarList.Count; i++) {

@@ -57,8 +57,7 @@ public static class HttpClient {
 
     public static void getFirstRechargePrize(HttpManager.SuccessHandler onSuccess, HttpManager.FailHandler onFail = null) {
         JsonData request = new JsonData();
-        // No key is assigned and the type is not set, so this request carries a JsonData that has
-        // no JSON type. The methods that use SetJsonType send an empty object instead.
+        request.SetJsonType(JsonType.Object);
         HttpManager.Instance.Request("getFirstRechargePrize", request, onSuccess, onFail);
     }
 

@@ -105,14 +105,14 @@ public class MessageScene : Scene {
         // the cached scene last showed system mail.
         m_currentListType = ListType.UnInit;
 
+        // Ids from an earlier visit were already sent in that visit's Exit, so they are dropped
+        // here, before the toggles below can build cells that queue new ones.
+        m_readSysMailIds.Clear();
         m_toggleSystemMessage.isOn = true;
         m_strSystemMessage.color = Color.black;
         m_toggleGetAward.isOn = false;
         m_strGetAward.color = Color.white;
 
-        // Ids from an earlier visit were already sent in that visit's Exit, so they are dropped
-        // here.
-        m_readSysMailIds.Clear();
         ChangeList(ListType.SystemMessage);
     }
 

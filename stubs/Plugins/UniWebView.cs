@@ -1,4 +1,4 @@
-// Stands in for the UniWebView plug-in: holds and "loads" a URL (fetched over HTTP), shows no browser.
+// Stands in for the UniWebView plug-in: holds and "loads" a URL (fetched over HTTP), shows no browser, only the page's text on its node.
 using UnityEngine;
 
 public struct UniWebViewEdgeInsets
@@ -25,4 +25,5 @@ public class UniWebView : MonoBehaviour
 	public void Stop() { page = null; }
 	public void Hide() { shown = false; }
 	public void Show() { shown = true; }
+	void Update() { if (shown && page != null && page.isDone) GetComponent<UnityEngine.UI.Text>().text = System.Text.RegularExpressions.Regex.Replace(page.error ?? page.text, "(<[^>]*>|\\s)+", " ").Trim(); }
 }

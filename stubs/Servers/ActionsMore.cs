@@ -222,12 +222,15 @@ static partial class Game
     static int getPveEnergy(Ctx c)
     {
         var a = Act(c);
-        int h = DateTime.Now.Hour, w = h >= 12 && h < 14 ? 1 : h >= 18 && h < 20 ? 2 : 0, got = J.I(a["playerDailyTimes"]["1"]);
+        int h = J.Local.Hour, w = h >= 12 && h < 14 ? 1 : h >= 18 && h < 20 ? 2 : 0, got = J.I(a["playerDailyTimes"]["1"]);
         if (w == 0 || got >= w) return Bad(c, "no supplies now");
         a["playerDailyTimes"]["1"] = w;
         AddEnergy(c, "pveEnergy", T.Cfg("daily_energy_bonus"));
         return 0;
     }
+
+    // the start of the next supplies window (12:00 or 18:00), which the client counts down to
+    static long NextSupply() { var d = J.Local; return new DateTimeOffset(d.Date.AddHours(d.Hour < 12 ? 12 : d.Hour < 18 ? 18 : 36)).ToUnixTimeMilliseconds(); }
 
     static int signIn(Ctx c)
     {
@@ -370,7 +373,7 @@ static partial class Game
         int need = Nth(T.A("equipment_rating_data")[J.I(t["rating"]) - 2]["reforge_" + m[k] + "_needed"], J.I(t["type"]));
         if (ItemCount(c.p, items[k]) < need) return Bad(c, "not enough metal");
         AddItem(c, items[k], -need);
-        e[m[k] + "IncreasePercent"] = Random.Shared.Next(1, (int)T.Cfg("reforge_max_percent") + 1);
+        e[m[k] + "IncreasePercent"] = Random.Shared.Next(1, int.Parse(J.S(T.Row("item_type", items[k])["param"]).Split(':')[^1]) + 1); // up to the metal's top percent, the client's full slider
         for (int i = k + 1; i < 3; i++) e[m[i] + "IncreasePercent"] = 0;
         c.Up("updatedEquipments", e);
         return 0;
@@ -430,7 +433,7 @@ static partial class Game
         return 0;
     }
 
-    static int MissileNeed(JsonObject m) => J.I(T.A("missile_level_exp")[Math.Min(J.I(m["level"]), T.A("missile_level_exp").Count - 1)]["rating_" + J.I(T.Row("missile_type", J.S(m["missileKey"]))["rating"]) + "_exp"]);
+    static int MissileNeed(JsonObject m) => MissileLevelExp(J.S(m["missileKey"]), J.I(m["level"]));
 
     static int upgradeMissile(Ctx c)
     {

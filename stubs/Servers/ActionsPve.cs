@@ -42,7 +42,13 @@ static partial class Game
         return 0;
     }
 
-    static int battleDebug(Ctx c) { Console.WriteLine("battleDebug " + c.p.Id + ": " + c.C("debugLog")); return 0; }
+    // a client whose replay differs from the result it was sent: logged, and the last report kept with the player
+    static int battleDebug(Ctx c)
+    {
+        c.p.S["_battleDebug"] = c.C("debugLog");
+        Console.WriteLine("battleDebug " + c.p.Id + ": " + c.C("debugLog"));
+        return 0;
+    }
 
     static int swapLineupSlot(Ctx c)
     {
@@ -76,11 +82,10 @@ static partial class Game
         if (left <= 0) return Bad(c, "no attacks left today");
         if (p["pveEnergy"] < cost || times <= 0) return 2032;
         if (c.CI("multi") == 1) p["nextMultiAttackTime"] = J.Now + T.Cfg("attack_multi_cold_down") * 1000;
-        var (enemy, enemyHp) = LevelEnemy(lv);
         var results = new JsonArray();
         for (int t = 0; t < times; t++)
         {
-            var res = c.CI("multi") == 1 ? new JsonObject { ["result"] = J.I(ld["starCount"]), ["battleDamage"] = enemyHp, ["battleSeed"] = 0 } : Battle(Power(p), enemy, enemyHp);
+            var res = c.CI("multi") == 1 ? new JsonObject { ["result"] = J.I(ld["starCount"]), ["battleDamage"] = 0, ["battleSeed"] = 0 } : LevelFight(p, lv);
             AddEnergy(c, "pveEnergy", -cost);
             Mark(c, 0);
             bool win = J.I(res["result"]) > 0;
@@ -116,6 +121,16 @@ static partial class Game
         }
         c.r["result"] = results;
         return 0;
+    }
+
+    // the level fought by the game's own battle rules; stars on a win: by rounds for round-limited goals (60% / 80% / all of the limit), else 3
+    static JsonObject LevelFight(P p, JsonObject lv)
+    {
+        long seed = NewSeed();
+        var b = RunBattle(seed, Side(p), new JsonObject { ["level"] = lv.DeepClone() }, true);
+        int goal = J.I(lv["victory_requirement"]), turn = int.Parse(J.S(lv["victory_requirement_param"]).Split(',')[0]);
+        int stars = b.winSide != 0 ? 0 : goal != 2 && goal != 6 ? 3 : b.rounds <= (int)(turn * 0.6f) ? 3 : b.rounds <= (int)(turn * 0.8f) ? 2 : 1;
+        return new JsonObject { ["result"] = stars, ["battleDamage"] = b.damage, ["battleSeed"] = seed };
     }
 
     static int resetDailyAttackCount(Ctx c)

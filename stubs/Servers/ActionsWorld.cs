@@ -13,35 +13,14 @@ static partial class Game
         return J.S(n[r.Next(n.Count)]["name_first"]) + J.S(n[r.Next(n.Count)]["name_mid"]) + J.S(n[r.Next(n.Count)]["name_last"]);
     }
 
-    static long FighterPower(string key, int level, long buffPercent = 100)
-    {
-        var t = T.Row("fighter_type", key);
-        return t == null ? 0 : new[] { "hp", "attack", "defence" }.Sum(s => J.L(t["base_" + s]) + J.L(t["growth_" + s]) * (level - 1) / 10) * buffPercent / 100;
-    }
-
-    static (long power, long hp) LevelEnemy(JsonObject lv)
-    {
-        long p = 0, hp = 0;
-        for (int i = 1; i <= 8; i++)
-        {
-            var e = J.S(lv["enemy" + i]).Split(',');
-            if (e.Length < 4) continue;
-            hp += long.Parse(e[1]);
-            p += long.Parse(e[1]) + long.Parse(e[2]) + long.Parse(e[3]);
-        }
-        return (p, hp);
-    }
-
-    static long Hp(P p) => p.Of("playerLineupSlots").Select(s => p.Find("playerFighters", J.S(s["fighterId"]))).Where(f => f != null).Sum(f => J.L(f["hp"]));
-
     // a raid or duel: pvp energy, exp and cash, daily-task mark
-    static int Fight(Ctx c, long enemy, long enemyHp, out JsonObject res, int task)
+    static int Fight(Ctx c, long enemy, long enemyHp, out JsonObject res, int task, JsonObject side = null)
     {
         res = null;
         if (c.p.Of("playerLineupSlots").All(s => J.S(s["fighterId"]) == "")) return 2042;
         if (c.p["pvpEnergy"] < T.Cfg("pvp_energy_cost_per_battle")) return 2039;
         AddEnergy(c, "pvpEnergy", -T.Cfg("pvp_energy_cost_per_battle"));
-        res = Battle(Power(c.p), enemy, enemyHp);
+        res = side == null ? Battle(Power(c.p), enemy, enemyHp) : Duel(c.p, side);
         bool win = J.I(res["result"]) > 0;
         long exp = win ? T.Cfg("pvp_win_exp") : 0, cash = win ? T.Cfg("pvp_win_cash") : 0;
         (res["playerExp"], res["cash"], res["fighterExp"]) = (exp, cash, exp);
@@ -52,10 +31,20 @@ static partial class Game
         return 0;
     }
 
+    // my lineup against a side by the game's own battle rules; a win earns 3 stars less one per fighter lost, at least 1
+    static JsonObject Duel(P p, JsonObject side)
+    {
+        long seed = NewSeed();
+        var b = RunBattle(seed, Side(p), side);
+        return new JsonObject { ["result"] = b.winSide != 0 ? 0 : Math.Max(1, 3 - b.lost), ["battleDamage"] = b.damage, ["battleSeed"] = seed };
+    }
+
     static JsonObject Brief(P p) => new() { ["name"] = J.S(p.Info["nickName"]), ["level"] = p["level"], ["fighterKeys"] = LineupKeys(p) };
 
     // arena: ranks are NPCs ("npc:<rank>", lineup of a level_data row) until players take them
     static readonly List<string> Arena = new();
+    // a defender is locked against other challengers for a while after a duel (error 2043)
+    static readonly Dictionary<string, (string by, long until)> Locks = new();
 
     // rank r's NPC: npc_data rows by level, strongest at the top ranks; it fights with the lineup of its level_key
     static JsonObject Npc(int r) { var a = T.Rows("npc_data").OrderByDescending(x => J.I(x["level"])).ToList(); return a[(r - 1) * a.Count / (int)T.Cfg("pvp_npc_count")]; }
@@ -119,9 +108,12 @@ static partial class Game
         if (d < Math.Max(1, me - 5) || d > Math.Min(Arena.Count, me + 2) || d == me) return Bad(c, "cannot attack this rank");
         if (p["pvpDailyCount"] >= J.L(T.A("vip_data")[(int)p["vip"]]["pvp_num"])) return Bad(c, "no arena fights left today");
         string o = Arena[d - 1];
-        var (enemy, hp) = o.StartsWith("npc:") ? LevelEnemy(NpcLevel(int.Parse(o[4..]))) : (Power(Players[o]), Hp(Players[o]));
-        int err = Fight(c, enemy, hp, out var res, 4);
+        if (p["pvpEnergy"] < T.Cfg("pvp_energy_cost_per_battle")) return 2039;
+        if (Locks.TryGetValue(o, out var l) && l.by != p.Id && l.until > J.Now) return 2043;
+        var side = o.StartsWith("npc:") ? new JsonObject { ["level"] = NpcLevel(int.Parse(o[4..])).DeepClone() } : new JsonObject { ["player"] = Public(Players[o]) };
+        int err = Fight(c, 0, 0, out var res, 4, side);
         if (err != 0) return err;
+        Locks[o] = (p.Id, J.Now + T.Cfg("pvp_defender_lock") * 1000);
         if (o.StartsWith("npc:")) c.r["npcLevelKey"] = J.S(NpcLevel(int.Parse(o[4..]))["id"]);
         else c.r["enemyPlayer"] = Public(Players[o]);
         p["pvpDailyCount"]++;
@@ -155,7 +147,7 @@ static partial class Game
         var total = J.S(st["totalBuyCount"]).Split(',').Select(int.Parse).ToArray();
         if (J.I(st["maxRank"]) > J.I(row["rank_limit"]) && J.I(row["rank_limit"]) > 0) return 2047;
         if (J.I(row["daily_limit"]) >= 0 && daily[i] >= J.I(row["daily_limit"]) || J.I(row["total_limit"]) >= 0 && total[i] >= J.I(row["total_limit"])) return Bad(c, "limit reached");
-        if (c.p["pvpScore"] < J.L(row["point_needed"])) return Bad(c, "not enough pvp points");
+        if (c.p["pvpScore"] <= J.L(row["point_needed"])) return Bad(c, "not enough pvp points");
         c.p["pvpScore"] -= J.L(row["point_needed"]);
         daily[i]++; total[i]++;
         (st["dailyBuyCount"], st["totalBuyCount"]) = (string.Join(",", daily), string.Join(",", total));
@@ -184,25 +176,35 @@ static partial class Game
         var b = (JsonObject)(p.S["playerBloodWarState"] ??= new JsonObject
         {
             ["id"] = NewId(), ["type"] = 5, ["typeLast"] = 0, ["scoreMaxToday"] = 0, ["scoreMaxLastDay"] = 0, ["scoreCurrent"] = 0, ["scoreUsed"] = 0,
-            ["scoreRewardGroup"] = 0, ["scoreMaxRewardGroup"] = 0, ["battleLevelMax"] = 0, ["battleLevelCurrent"] = 1, ["rankingCurrent"] = -1,
+            ["scoreRewardGroup"] = 0, ["scoreMaxRewardGroup"] = 0, ["battleLevelMax"] = 0, ["battleLevelCurrent"] = 1, ["rankingCurrent"] = 0,
             ["bloodWarStartFlag"] = 0, ["firstUpgradeFlag"] = 0, ["upgradeFlag"] = 0, ["rewardFlag"] = 0, ["battleTimes"] = 0, ["levelSkip"] = 0,
             ["nextBattleTimesResetTime"] = J.Midnight, ["attributeUpgradePercentList"] = new JsonArray(0, 0, 0, 0), ["attributeChooseList"] = new JsonArray(),
-            ["enemyIdList"] = new JsonArray(), ["_groups"] = new JsonObject(), ["_lastRank"] = -1
+            ["enemyIdList"] = new JsonArray(), ["_groups"] = new JsonObject(), ["_daysRanked"] = 0
         });
         if (J.L(b["nextBattleTimesResetTime"]) <= J.Now)
         {
-            b["_lastRank"] = BwRank(p, J.I(b["type"]));
-            (b["scoreMaxLastDay"], b["typeLast"], b["scoreMaxToday"], b["battleLevelMax"], b["battleTimes"], b["nextBattleTimesResetTime"]) =
-                (J.I(b["scoreMaxToday"]), J.I(b["type"]), 0, 0, 0, J.Midnight);
+            var (t, s) = BwDay(b, true);
+            int rank = BwRank(p, true);
+            var bonus = T.Rows("blood_war_rank_bonus").FirstOrDefault(r => J.I(r["rank"]) >= rank);
+            if (rank > 0) b["_daysRanked"] = J.I(b["_daysRanked"]) + 1;
+            if (rank > 0 && bonus != null) { Mail(p, 1, "Blood War: rank " + rank + " yesterday", J.S(bonus["bonus_" + t + "_fighters"])); c.Whole("playerMails"); }
+            (b["scoreMaxLastDay"], b["typeLast"], b["scoreMaxToday"], b["battleLevelMax"], b["battleTimes"], b["nextBattleTimesResetTime"]) = (s, t, 0, 0, 0, J.Midnight);
         }
-        b["rankingCurrent"] = BwRank(p, J.I(b["type"]));
+        b["rankingCurrent"] = BwRank(p);
         c.Whole("playerBloodWarState");
         return b;
     }
 
-    static List<P> BwList(int type) => Players.Values.Where(p => p.S["playerBloodWarState"] is JsonObject b && J.I(b["type"]) == type && J.I(b["scoreMaxToday"]) > 0)
-        .OrderByDescending(p => J.I(p.S["playerBloodWarState"]["scoreMaxToday"])).Take(50).ToList();
-    static int BwRank(P p, int type) { int i = BwList(type).IndexOf(p); return i < 0 ? -1 : i + 1; }
+    // a player's (type, best stars) of today while its reset time is ahead; of yesterday from the last-day fields, or from today's once the reset passed less than a day ago
+    static (int, int) BwDay(JsonObject b, bool last)
+    {
+        long r = J.L(b["nextBattleTimesResetTime"]) - J.Now;
+        return r > 0 ? (last ? (J.I(b["typeLast"]), J.I(b["scoreMaxLastDay"])) : (J.I(b["type"]), J.I(b["scoreMaxToday"])))
+            : last && r > -86400000 ? (J.I(b["type"]), J.I(b["scoreMaxToday"])) : (0, 0);
+    }
+    static List<P> BwList(int type, bool last = false) => Players.Values.Where(p => p.S["playerBloodWarState"] is JsonObject b && BwDay(b, last) is var (t, s) && t == type && s > 0)
+        .OrderByDescending(p => BwDay((JsonObject)p.S["playerBloodWarState"], last).Item2).Take(50).ToList();
+    static int BwRank(P p, bool last = false) => BwList(BwDay((JsonObject)p.S["playerBloodWarState"], last).Item1, last).IndexOf(p) + 1;
 
     static void BwEnemies(JsonObject b)
     {
@@ -219,12 +221,12 @@ static partial class Game
     static int getBloodWarRanking(Ctx c)
     {
         var b = Bw(c);
-        c.r["myLastRanking"] = J.I(b["_lastRank"]);
+        c.r["myLastRanking"] = BwRank(c.p, true);
         for (int t = 5; t <= 8; t++)
             c.r["bloodWarRanking" + t] = J.Arr(BwList(t).Select(p => (JsonNode)new JsonObject
             {
                 ["id"] = NewId(), ["playerId"] = p.Id, ["nickName"] = J.S(p.Info["nickName"]), ["playerLevel"] = p["level"],
-                ["level"] = J.I(p.S["playerBloodWarState"]["battleLevelMax"]), ["score"] = J.I(p.S["playerBloodWarState"]["scoreMaxToday"]), ["timesInRanking"] = 1
+                ["level"] = J.I(p.S["playerBloodWarState"]["battleLevelMax"]), ["score"] = J.I(p.S["playerBloodWarState"]["scoreMaxToday"]), ["timesInRanking"] = J.I(p.S["playerBloodWarState"]["_daysRanked"]) + 1
             }));
         return 0;
     }
@@ -233,8 +235,8 @@ static partial class Game
     {
         var b = Bw(c);
         if (J.I(b["bloodWarStartFlag"]) == 1 || J.I(b["battleTimes"]) >= T.Cfg("blood_war_fight_num_limit")) return Bad(c, "no blood war runs left today");
-        (b["battleTimes"], b["bloodWarStartFlag"], b["firstUpgradeFlag"], b["battleLevelCurrent"], b["scoreCurrent"], b["scoreUsed"], b["scoreRewardGroup"]) =
-            (J.I(b["battleTimes"]) + 1, 1, 1, 1, 0, 0, 0);
+        (b["battleTimes"], b["bloodWarStartFlag"], b["firstUpgradeFlag"], b["battleLevelCurrent"], b["scoreCurrent"], b["scoreUsed"], b["scoreRewardGroup"], b["levelSkip"]) =
+            (J.I(b["battleTimes"]) + 1, 1, 1, 1, 0, 0, 0, J.I(b["battleLevelMax"]));
         b["type"] = (int)Math.Clamp(c.p["lineupSlotCount"], 5, 8);
         b["attributeUpgradePercentList"] = new JsonArray(0, 0, 0, 0);
         BwEnemies(b);
@@ -273,15 +275,12 @@ static partial class Game
         int i = c.CI("enemyIndex"), lvl = J.I(b["battleLevelCurrent"]), ty = J.I(b["type"]);
         var e = b["enemyIdList"].AsArray().ElementAtOrDefault(i);
         if (J.I(b["bloodWarStartFlag"]) != 1 || e == null || J.I(b["rewardFlag"]) == 1 || J.I(b["upgradeFlag"]) == 1) return Bad(c, "no fight now");
-        var row = T.Row("blood_war_enemy_data", J.S(e["id"]));
-        int elv = Nth(T.A("blood_war_enemy_level_data").ElementAtOrDefault(Math.Min(lvl, T.A("blood_war_enemy_level_data").Count - 1))?["enemy_level"], ty - 5);
-        var keys = J.S(row["enemy_list"]).Split(',').Take(J.I(e["enemyCount"])).ToList();
-        long enemy = keys.Sum(k => FighterPower(k, elv, J.L(row["buff_hp"]) * 10));
-        var pct = b["attributeUpgradePercentList"].AsArray().Select(J.I).ToArray();
-        long mine = c.p.Of("playerLineupSlots").Select(s => c.p.Find("playerFighters", J.S(s["fighterId"]))).Where(f => f != null).Take(J.I(e["playerCount"]))
-            .Sum(f => J.L(f["attack"]) * (100 + pct[0]) / 100 + J.L(f["defence"]) * (100 + pct[1]) / 100 + J.L(f["hp"]) * (100 + pct[2]) / 100);
-        var res = Battle(mine, enemy, enemy / 2);
-        int stars = J.I(res["result"]);
+        // both sides as BloodWarChooseDifficultyScene builds them; a win earns 3 stars less one per fighter lost, at least 1
+        long seed = NewSeed();
+        var r = RunBattle(seed, new JsonObject { ["player"] = c.p.Snapshot(), ["count"] = J.I(e["playerCount"]), ["buffs"] = b["attributeUpgradePercentList"].DeepClone() },
+            new JsonObject { ["bloodWar"] = new JsonArray(lvl, J.S(e["id"]), J.I(e["enemyCount"]), ty, lvl) });
+        int stars = r.winSide != 0 ? 0 : Math.Max(1, 3 - r.lost);
+        var res = new JsonObject { ["result"] = stars, ["battleDamage"] = r.damage, ["battleSeed"] = seed };
         if (stars > 0)
         {
             int gain = stars * (i + 1);
@@ -295,7 +294,7 @@ static partial class Game
             BwEnemies(b);
         }
         else b["bloodWarStartFlag"] = 0;
-        b["rankingCurrent"] = BwRank(c.p, ty);
+        b["rankingCurrent"] = BwRank(c.p);
         c.r["result"] = res;
         Mark(c, 5);
         return 0;
@@ -320,19 +319,27 @@ static partial class Game
         return 0;
     }
 
-    // world boss: one event a day (world_boss_begin seconds after midnight, world_boss_duration long)
+    // world boss: one boss at a time, its window given at start (--world-boss, else world_boss_begin seconds after midnight, world_boss_duration long), then a day later
     class Boss { public long Begin, End, Left, PreHp, KilledAt; public int Level = 1; public Dictionary<string, JsonObject> Hits = new(); public JsonArray Reports = new(); public JsonObject LastHit; }
     static Boss s_boss, s_lastBoss;
 
-    static Boss CurBoss()
+    // a new boss for [begin, end) (ms); the one before becomes the last raid (start option and tests)
+    internal static void WorldBoss(long begin, long end)
     {
-        long begin = new DateTimeOffset(DateTime.Today).ToUnixTimeMilliseconds() + T.Cfg("world_boss_begin") * 1000, len = T.Cfg("world_boss_duration") * 1000;
-        if (J.Now >= begin + len) begin += 86400000; // today's is over: the next one
-        if (s_boss?.Begin == begin) return s_boss;
-        s_lastBoss = s_boss ?? s_lastBoss;
+        s_lastBoss = s_boss;
         int level = s_lastBoss == null ? 1 : Math.Min(T.A("world_boss_level_data").Count, s_lastBoss.Level + (s_lastBoss.KilledAt > 0 ? 1 : 0));
         long hp = J.L(T.A("world_boss_level_data").ElementAtOrDefault(level - 1)?["hp"]);
-        return s_boss = new Boss { Begin = begin, End = begin + len, Left = hp, PreHp = hp, Level = level };
+        s_boss = new Boss { Begin = begin, End = end, Left = hp, PreHp = hp, Level = level };
+    }
+
+    static Boss CurBoss()
+    {
+        if (s_boss != null && J.Now >= s_boss.End) WorldBoss(s_boss.Begin + 86400000, s_boss.End + 86400000); // over: the next one a day later
+        if (s_boss != null) return s_boss;
+        long begin = new DateTimeOffset(J.Local.Date).ToUnixTimeMilliseconds() + T.Cfg("world_boss_begin") * 1000, len = T.Cfg("world_boss_duration") * 1000;
+        if (J.Now >= begin + len) begin += 86400000; // today's is over: tomorrow's
+        WorldBoss(begin, begin + len);
+        return s_boss;
     }
 
     static JsonObject Mine(Boss b, P p) => b.Hits.TryGetValue(p.Id, out var h) ? h : new JsonObject { ["damage"] = 0, ["times"] = 0, ["lastAtkTime"] = 0, ["_pvp"] = 0, ["_cash"] = 0 };
@@ -389,8 +396,10 @@ static partial class Game
         if (ty == 0 && J.L(m["lastAtkTime"]) + T.Cfg("world_boss_battle_revival_time") * 1000 > J.Now) return 0;
         int err = ty == 1 ? Spend(c, "coins", T.Cfg("world_boss_battle_revival_gold")) : ty == 2 ? Spend(c, "coins", T.Cfg("world_boss_battle_revival_pro_gold")) : 0;
         if (err != 0) return err;
-        long dmg = Math.Min(b.Left, c.p.Of("playerLineupSlots").Select(s => c.p.Find("playerFighters", J.S(s["fighterId"]))).Where(f => f != null)
-            .Sum(f => J.L(f["attack"])) * (100 + (ty == 2 ? T.Cfg("world_boss_battle_revival_pro_buff") : 0)) / 100 * T.Cfg("world_boss_damage_rounds"));
+        // my lineup (the buff revive adds its percent to all four stats) against the boss's fleet, as WorldBossCampaignScene replays it
+        long seed = NewSeed(), buff = ty == 2 ? T.Cfg("world_boss_battle_revival_pro_buff") : 0;
+        var r = RunBattle(seed, new JsonObject { ["player"] = c.p.Snapshot(), ["buffs"] = new JsonArray(buff, buff, buff, buff) }, new JsonObject { ["worldBoss"] = 1 });
+        long dmg = Math.Min(b.Left, r.damage);
         b.Left -= dmg;
         b.Hits[c.p.Id] = m;
         long pvp = T.Cfg("world_boss_attack_pvp_point"), cash = dmg / Math.Max(1, T.Cfg("world_boss_cash_divisor"));
@@ -402,7 +411,7 @@ static partial class Game
         while (b.Reports.Count > 20) b.Reports.RemoveAt(0);
         if (b.Left <= 0) { b.KilledAt = J.Now; b.LastHit = new JsonObject { ["playerId"] = c.p.Id, ["playerNickName"] = J.S(c.p.Info["nickName"]), ["playerLevel"] = c.p["level"], ["damage"] = J.L(m["damage"]) }; }
         (c.r["cmd"], c.r["damage"], c.r["playerWorldBoss"]) = (0, dmg, P.Pub(m));
-        c.r["result"] = new JsonObject { ["result"] = b.Left <= 0 ? 1 : 0, ["battleDamage"] = dmg, ["battleSeed"] = Random.Shared.NextInt64(1, int.MaxValue) };
+        c.r["result"] = new JsonObject { ["result"] = r.winSide == 0 ? 1 : 0, ["battleDamage"] = r.damage, ["battleSeed"] = seed };
         Mark(c, 6);
         return 0;
     }
@@ -425,7 +434,7 @@ static partial class Game
     {
         if (!Players.TryGetValue(c.C("lootPlayerId"), out var o) || o == c.p) return Bad(c, "no such player");
         var f = o.Of("fragmentSelfList").FirstOrDefault(x => J.S(x["typeId"]) == c.C("typeId") && J.I(x["num"]) > 0);
-        int err = Fight(c, Power(o), Hp(o), out var res, 10);
+        int err = Fight(c, 0, 0, out var res, 10, Side(o));
         if (err != 0) return err;
         if (J.I(res["result"]) > 0 && f != null)
         {
@@ -437,16 +446,16 @@ static partial class Game
         return 0;
     }
 
-    // type 1 one raid (played), 2 up to five raids until the fragment drops
+    // type 1 one raid (played), 2 up to ten raids until the fragment drops; the NPC is a loot_fragment_enemy_data row at a level next to the player's
     static int lootFragmentNpc(Ctx c)
     {
-        var row = T.Row("loot_fragment_enemy_data", c.C("npcId"));
-        if (row == null || T.Row("fragment_type", c.C("typeId")) == null) return Bad(c, "no such enemy");
-        long enemy = J.S(row["enemy_list"]).Split(',').Sum(k => FighterPower(k, Math.Max(1, c.CI("npcLevel"))));
+        int idx = T.Rows("loot_fragment_enemy_data").ToList().FindIndex(r => J.S(r["id"]) == c.C("npcId")), lv = c.CI("npcLevel");
+        if (idx < 0 || T.Row("fragment_type", c.C("typeId")) == null || lv < 1 || lv > T.A("loot_fragment_enemy_level_data").Count || Math.Abs(lv - c.p["level"]) > 1) return Bad(c, "no such enemy");
+        var side = new JsonObject { ["lootFragment"] = new JsonArray("", idx, c.p["lineupSlotCount"], lv) };
         var list = new JsonArray();
-        for (int i = 0; i < (c.CI("type") == 2 ? 5 : 1); i++)
+        for (int i = 0; i < (c.CI("type") == 2 ? 10 : 1); i++)
         {
-            int err = Fight(c, enemy, enemy / 2, out var res, 10);
+            int err = Fight(c, 0, 0, out var res, 10, side);
             if (err != 0) { if (i == 0) return err; break; }
             list.Add(res);
             if (J.I(res["result"]) > 0 && Random.Shared.Next(100) < T.Cfg("loot_npc_rate")) { Fragment(c, c.C("typeId"), 1); break; }
@@ -461,8 +470,11 @@ static partial class Game
         var need = T.Rows("fragment_type").Where(r => J.S(r["id_missile"]) == target).Select(r => J.S(r["id"])).ToList();
         var have = need.Select(k => c.p.Of("fragmentSelfList").FirstOrDefault(x => J.S(x["typeId"]) == k && J.I(x["num"]) > 0)).ToList();
         if (need.Count == 0 || have.Any(h => h == null)) return Bad(c, "fragments missing");
-        foreach (var k in need) Fragment(c, k, -1);
-        Grant(c, target, 1);
+        for (int n = c.CI("type") == 2 ? have.Min(h => J.I(h["num"])) : 1; n > 0; n--)
+        {
+            foreach (var k in need) Fragment(c, k, -1);
+            Grant(c, target, 1);
+        }
         return 0;
     }
 
@@ -512,18 +524,21 @@ static partial class Game
         if (row == null || owner != c.C("ownerId") || owner == c.p.Id) { AllFields(c); return 0; }
         var mine = Oil.Values.Where(x => J.S(x["playerId"]) == c.p.Id).ToList();
         if (mine.Count >= 2 || mine.Any(x => J.I(T.Row("oil_field_data", J.S(x["id"]))["zone"]) == J.I(row["zone"]))) return Bad(c, "one field per zone");
-        int err = J.I(row["zone"]) == 1 ? Spend(c, "coins", T.Cfg("occupy_oil_field_gold")) : 0;
+        long price = J.I(row["zone"]) == 1 ? T.Cfg("occupy_oil_field_gold") : 0;
+        if (c.CI("costCoin") != price) return Bad(c, "wrong price");
+        if (c.p["pvpEnergy"] < T.Cfg("pvp_energy_cost_per_battle")) return 2039;
+        int err = Spend(c, "coins", price);
         if (err != 0) return err;
         bool win = true;
         if (owner != "-1")
         {
-            err = Fight(c, Power(Players[owner]), Hp(Players[owner]), out var res, -1);
+            err = Fight(c, 0, 0, out var res, -1, Side(Players[owner]));
             if (err != 0) return err;
             c.r["result"] = res;
             win = J.I(res["result"]) > 0;
             if (win) Release(f, 1, J.S(c.p.Info["nickName"]));
         }
-        else AddEnergy(c, "pvpEnergy", -Math.Min(c.p["pvpEnergy"], T.Cfg("pvp_energy_cost_per_battle")));
+        else AddEnergy(c, "pvpEnergy", -T.Cfg("pvp_energy_cost_per_battle"));
         if (win)
         {
             Oil[J.S(row["id"])] = f = new JsonObject { ["id"] = J.S(row["id"]), ["playerId"] = c.p.Id, ["startTime"] = J.Now, ["buyTimes"] = 0, ["nickName"] = J.S(c.p.Info["nickName"]), ["level"] = c.p["level"] };
@@ -539,8 +554,11 @@ static partial class Game
         var f = Field(c.C("oilFieldId"));
         c.r["cmd"] = 1;
         if (J.S(f["playerId"]) != c.p.Id || J.I(f["buyTimes"]) >= 2) { AllFields(c); return 0; }
+        if (c.CI("costCoin") != T.Cfg("extend_occupy_oil_field_gold")) return Bad(c, "wrong price");
+        if (c.p["pvpEnergy"] < T.Cfg("pvp_energy_cost_per_battle")) return 2039;
         int err = Spend(c, "coins", T.Cfg("extend_occupy_oil_field_gold"));
         if (err != 0) return err;
+        AddEnergy(c, "pvpEnergy", -T.Cfg("pvp_energy_cost_per_battle"));
         f["buyTimes"] = J.I(f["buyTimes"]) + 1;
         (c.r["cmd"], c.r["updateOilField"]) = (0, new JsonArray(f.DeepClone()));
         return 0;

@@ -12,10 +12,13 @@ static class Platform
 
     public static string Handle(string path, Dictionary<string, string> f)
     {
+        if (path == "/supersdk/user") path = "/uc/v1/user/connect_login_new"; // the SuperSDK user server connects the channel account at the UserCenter
         string name = path[(path.LastIndexOf('/') + 1)..];
         int code = 0; string msg = "";
         JsonNode data = null;
         string V(string k) => f.GetValueOrDefault(k, "");
+        if (path == "/supersdk/pay") return Game.SuperSdkPay(f);
+        if (path == "/notice") return J.S(T.Srv["notice"]); // the announcements page (HTML)
         if (name == "app_start") data = AppStart(V("version"));
         else if (path.StartsWith("/uc/"))
         {
@@ -36,6 +39,12 @@ static class Platform
                     u = Users.Values.FirstOrDefault(x => x.Ticket != null && x.Ticket == V("ticket"));
                     if (u == null) (code, msg) = (1005, "登录凭证无效");
                     else data = Login(u, false);
+                    break;
+                case "connect_login_new": // a channel account (channel, cuid) has a user of its own
+                    string cu = V("channel") + ":" + V("cuid");
+                    if (V("verify") != Convert.ToHexStringLower(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.ASCII.GetBytes($"{V("cuid")}@{V("nickName")}@{V("csk")}@0@{J.S(T.Srv["connectLoginSalt"])}"))))
+                        (code, msg) = (1007, "校验失败");
+                    else data = Login(Users.TryGetValue(cu, out u) ? u : Users[cu] = new User { Uid = ++s_uid, Name = cu });
                     break;
                 case "modify_password":
                     if (u == null || u.Pwd != V("oldPwd")) (code, msg) = (1004, "用户名或密码错误");
@@ -81,7 +90,7 @@ static class Platform
             ["marketUrl"] = "", ["downloadUrl"] = b + "download", ["evaluateUrl"] = "",
             ["ucUrl"] = b, ["payUrl"] = b, ["csUrl"] = b + "cs", ["noticeUrl"] = b + "notice",
             ["superSdkUser"] = b + "supersdk/user", ["superSdkPay"] = b + "supersdk/pay",
-            ["servers"] = new JsonArray(new JsonObject { ["subServerId"] = 1, ["serverId"] = 1, ["name"] = "127.0.0.1", ["url"] = b + "game/", ["maintenance"] = 0 }),
+            ["servers"] = J.Arr(T.Srv["servers"].AsArray().Select(s => { var o = s.DeepClone(); o["url"] = b + "game/"; return o; })), // one game server answers for each
             ["ads"] = new JsonObject()
         };
     }

@@ -47,7 +47,7 @@ class Ctx
     {
         p.L(listKey).Remove(o);
         m_up.RemoveAll(u => ReferenceEquals(u.o, o));
-        Add(key, new JsonObject { ["id"] = J.S(o["id"]) });
+        Add(key, P.Pub(o)); // the whole entry: some clients (fragments) parse more than its id
     }
     public void Add(string key, JsonNode n) => ((JsonArray)(r[key] ??= new JsonArray())).Add(n);
     public JsonObject Finish()
@@ -123,7 +123,7 @@ static partial class Game
         p.S["activity"] = new JsonObject
         {
             ["signCount"] = 0, ["loginCount"] = 1, ["playerDailyTimes"] = new JsonObject(), ["userRegisterAwardStatus"] = 0, ["levelUpAwardStatus"] = 0,
-            ["nextPveEnergyGetTime"] = 0, ["_loginDay"] = now, ["_signDay"] = 0,
+            ["nextPveEnergyGetTime"] = NextSupply(), ["_loginDay"] = now, ["_signDay"] = 0,
             ["actUserRegisterBonusData"] = T.Srv["actUserRegisterBonusData"].DeepClone(), ["actLevelUpBonusData"] = T.Srv["actLevelUpBonusData"].DeepClone(),
             ["actSignInBonusData"] = T.Srv["actSignInBonusData"].DeepClone()
         };
@@ -167,6 +167,7 @@ static partial class Game
             a["playerDailyTimes"] = new JsonObject();
             c.Whole("activity");
         }
+        if (J.L(a["nextPveEnergyGetTime"]) != NextSupply()) { a["nextPveEnergyGetTime"] = NextSupply(); c.Whole("activity"); }
         if (J.L(c.p.S["playerDailyTask"]["nextUpdateTime"]) < J.Now) { c.p.S["playerDailyTask"] = NewDailyTask(); c.Whole("playerDailyTask"); }
     }
 
@@ -292,11 +293,14 @@ static partial class Game
 
     static JsonObject NewMissile(Ctx c, string key, int innate)
     {
-        var m = new JsonObject { ["id"] = NewId(), ["missileKey"] = key, ["lineupSlotId"] = "", ["level"] = 1, ["exp"] = 0, ["expInCurrentLevel"] = 0, ["isInnateMissile"] = innate };
+        var m = new JsonObject { ["id"] = NewId(), ["missileKey"] = key, ["lineupSlotId"] = "", ["level"] = 1, ["exp"] = MissileLevelExp(key, 0), ["expInCurrentLevel"] = 0, ["isInnateMissile"] = innate };
         c.p.L("playerMissiles").Add(m);
         c.Up("updatedMissiles", m);
         return m;
     }
+
+    // exp of missile_level_exp row i: what level i takes to reach level i + 1, so a new level 1 missile has row 0's worth
+    static int MissileLevelExp(string key, int i) => J.I(T.A("missile_level_exp")[i]["rating_" + J.I(T.Row("missile_type", key)["rating"]) + "_exp"]);
 
     static JsonObject NewEquipment(Ctx c, string key)
     {

@@ -23,13 +23,16 @@ public static class Program
     public static void Start(string[] a)
     {
         string res = null;
+        long[] boss = null;
         for (int i = 1; i + 1 < a.Length; i++)
         {
             if (a[i] == "--newest-version") NewestVersion = a[i + 1];
             if (a[i] == "--min-version") MinVersion = a[i + 1];
             if (a[i] == "--resources") res = a[i + 1];
+            if (a[i] == "--world-boss") boss = a[i + 1].Split(',').Select(x => long.Parse(x) * 1000).ToArray(); // opens in START seconds, LENGTH long
         }
         T.Load(res ?? T.Find());
+        if (boss != null) Game.WorldBoss(J.Now + boss[0], J.Now + boss[0] + boss[1]);
         Base = $"http://127.0.0.1:{a[0]}/";
         var l = Listener = new HttpListener();
         l.Prefixes.Add(Base);
@@ -54,7 +57,7 @@ public static class Program
                 : new JsonObject { ["code"] = 9001, ["message"] = e.Message }.ToJsonString();
         }
         var b = Encoding.UTF8.GetBytes(reply);
-        c.Response.ContentType = "application/json; charset=utf-8";
+        c.Response.ContentType = (reply.StartsWith('<') ? "text/html" : "application/json") + "; charset=utf-8";
         c.Response.OutputStream.Write(b);
         c.Response.Close();
     }
@@ -74,9 +77,11 @@ public static class Program
 // JSON value helpers: the tables may hold numbers as numbers or as strings.
 static class J
 {
-    public static long Now => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-    public static long Midnight => new DateTimeOffset(DateTime.Today.AddDays(1)).ToUnixTimeMilliseconds();
-    public static bool SameDay(long ms) => DateTimeOffset.FromUnixTimeMilliseconds(ms).LocalDateTime.Date == DateTime.Today;
+    public static long Shift; // milliseconds the server clock runs ahead of the machine's (set by tests only)
+    public static long Now => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + Shift;
+    public static DateTime Local => DateTimeOffset.FromUnixTimeMilliseconds(Now).LocalDateTime;
+    public static long Midnight => new DateTimeOffset(Local.Date.AddDays(1)).ToUnixTimeMilliseconds();
+    public static bool SameDay(long ms) => DateTimeOffset.FromUnixTimeMilliseconds(ms).LocalDateTime.Date == Local.Date;
     public static string S(JsonNode n) => n == null ? "" : n is JsonValue v && v.TryGetValue(out string s) ? s : n.ToJsonString();
     public static long L(JsonNode n)
     {

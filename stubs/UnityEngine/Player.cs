@@ -30,8 +30,8 @@ namespace UnityEngine
 		public static void RunFrame()
 		{
 			Time.frameCount++;
-			Time.time += Time.deltaTime;
-			Time.unscaledTime += Time.unscaledDeltaTime;
+			Time.t += Time.deltaTime;
+			Time.ut += Time.unscaledDeltaTime;
 			var bs = Live();
 			foreach (var b in bs) if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; b.Message("Start"); }
 			foreach (var b in bs) if (b.started && b.isActiveAndEnabled) b.Message("Update");
@@ -69,8 +69,10 @@ namespace UnityEngine
 		}
 
 		// Runs frames for this many seconds of the virtual clock; HTTP answers are awaited in real time between frames.
+		// While the app is paused (in the background) no frames run: only the real-time clock moves on.
 		public static void Wait(float seconds)
 		{
+			if (s_paused) { Time.ut += seconds; return; }
 			int n = Math.Max(1, (int)Math.Ceiling(seconds * 30 - 1e-3));
 			for (int i = 0; i < n && !Application.quitRequested; i++) { AwaitHttp(); RunFrame(); }
 		}
@@ -87,7 +89,8 @@ namespace UnityEngine
 				AwaitHttp(); RunFrame();
 			}
 		}
-		public static void Pause(bool paused) { foreach (var g in GameObject.All().ToArray()) g.Send("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver, true); }
+		static bool s_paused;
+		public static void Pause(bool paused) { s_paused = paused; foreach (var g in GameObject.All().ToArray()) g.Send("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver, true); }
 
 		// The canvases' active objects, topmost screen first (canvases by sorting order, their last child first).
 		static IEnumerable<GameObject> UiObjects()
@@ -124,7 +127,7 @@ namespace UnityEngine
 			return sb.ToString();
 		}
 
-		// One typed command: screen | click NAME | type NAME TEXT | toggle NAME | wait SECONDS | quit. Returns its output.
+		// One typed command: screen | click NAME | type NAME TEXT | toggle NAME | drag NAME TARGET | wait SECONDS | pause SECONDS | key NAME | quit. Returns its output.
 		public static string Execute(string line)
 		{
 			line = (line ?? "").Trim();
@@ -145,6 +148,10 @@ namespace UnityEngine
 				case "screen": return Screen();
 				case "quit": Application.Quit(); return "";
 				case "wait": Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); return "";
+				case "pause": Pause(true); Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); Pause(false); return "";
+				case "key":
+					if (!Enum.TryParse(arg, out KeyCode k)) return "no key " + arg + "\n";
+					Input.pressed = k; RunFrame(); Input.pressed = KeyCode.None; return "";
 				case "click": case "toggle":
 				{
 					var g = Find(arg);
@@ -159,6 +166,16 @@ namespace UnityEngine
 					}
 					return arg + " is not a button or toggle\n";
 				}
+				case "drag":
+				{
+					var ns = arg.Split(' ');
+					var src = Find(ns[0]); var dst = ns.Length > 1 ? Find(ns[1]) : null;
+					var a = src == null ? null : src.comps.OfType<EventTrigger>().FirstOrDefault(); var b = dst == null ? null : dst.comps.OfType<EventTrigger>().FirstOrDefault();
+					if (a == null || b == null) return "cannot drag " + arg + "\n";
+					var d = new PointerEventData { pointerDrag = src, pointerPress = dst };
+					a.Execute(EventTriggerType.BeginDrag, d); a.Execute(EventTriggerType.Drag, d); b.Execute(EventTriggerType.Drop, d); a.Execute(EventTriggerType.EndDrag, d);
+					return "";
+				}
 				case "type":
 				{
 					int sp = arg.IndexOf(' ');
@@ -168,7 +185,7 @@ namespace UnityEngine
 					f.Type(sp < 0 ? "" : arg.Substring(sp + 1));
 					return "";
 				}
-				default: return "commands: screen | click NAME | type NAME TEXT | toggle NAME | wait SECONDS | quit\n";
+				default: return "commands: screen | click NAME | type NAME TEXT | toggle NAME | drag NAME TARGET | wait SECONDS | pause SECONDS | key NAME | quit\n";
 			}
 		}
 	}

@@ -65,6 +65,7 @@ namespace UnityEngine
 		public void SetColor(string n, Color v) { m_props[n] = v; }
 		public void SetVector(string n, Vector4 v) { m_props[n] = v; }
 		public float GetFloat(string n) { return m_props.TryGetValue(n, out var v) ? (float)v : 0; }
+		public Texture GetTexture(string n) { return m_props.TryGetValue(n, out var v) ? v as Texture : null; }
 	}
 	public class AudioClip : Object { public float length { get { return 0; } } }
 	public class Font : Object { }
@@ -106,7 +107,13 @@ namespace UnityEngine
 		public Vector3 ViewportToScreenPoint(Vector3 p) { return new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z); }
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
-		public void Render() { }
+		// Renders nothing; the image effects on this object (OnRenderImage) run in order, each one's output the next one's input.
+		public void Render()
+		{
+			var fx = GetComponents<MonoBehaviour>().Where(b => b.isActiveAndEnabled).Select(b => (b, m: b.GetType().GetMethod("OnRenderImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))).Where(x => x.m != null).ToArray();
+			var src = new RenderTexture(pixelWidth, pixelHeight, 24);
+			for (int i = 0; i < fx.Length; i++) { var dst = i == fx.Length - 1 ? targetTexture : new RenderTexture(pixelWidth, pixelHeight, 0); fx[i].m.Invoke(fx[i].b, new object[] { src, dst }); src = dst; }
+		}
 	}
 	public class AudioListener : Behaviour { public static float volume { get; set; } = 1; public static bool pause { get; set; } }
 	public class AudioSource : Behaviour
@@ -203,7 +210,12 @@ namespace UnityEngine
 		public void CrossFade(string n) { }
 	}
 
-	public static class Graphics { public static void Blit(Texture s, RenderTexture d) { } public static void Blit(Texture s, RenderTexture d, Material m, int pass = -1) { } }
+	public static class Graphics
+	{
+		public static readonly List<(Texture source, RenderTexture dest, Material material)> Blits = new List<(Texture, RenderTexture, Material)>(); // each blit, with a copy of its material's parameters then
+		public static void Blit(Texture s, RenderTexture d) { Blits.Add((s, d, null)); }
+		public static void Blit(Texture s, RenderTexture d, Material m, int pass = -1) { Blits.Add((s, d, m == null ? null : new Material(m))); }
+	}
 	public static class RenderSettings { public static Material skybox; public static bool fog; public static FogMode fogMode; public static Color fogColor, ambientLight; public static float fogStartDistance, fogEndDistance, fogDensity; }
 	public static class QualitySettings { public static int vSyncCount, antiAliasing; }
 
@@ -250,13 +262,14 @@ namespace UnityEngine
 					if (spec.ContainsKey("add"))
 						foreach (JsonData c in spec["add"])
 						{
-							var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)c)).FirstOrDefault(x => x != null);
+							var type = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(GameObject).Assembly).Assemblies.Select(a => a.GetType((string)c)).FirstOrDefault(x => x != null);
 							if (type == null) Debug.LogError("PrefabViews: no class " + c);
 							else if (n.comps.All(x => x.GetType() != type)) n.AddComponent(type).Grown();
 						}
 					if (spec.ContainsKey("anim")) n.GetComponent<Animator>().Configure(spec["anim"]);
 					if (spec.ContainsKey("active")) n.SetActive((bool)spec["active"]);
 					if (spec.ContainsKey("tag")) n.tag = (string)spec["tag"];
+					if (spec.ContainsKey("group")) n.GetComponent<UI.Toggle>().group = g.transform.Find((string)spec["group"]).GetComponent<UI.ToggleGroup>();
 				}
 			}
 			return g;
@@ -303,7 +316,7 @@ namespace UnityEngine
 		public static string dataPath { get { return AppContext.BaseDirectory; } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } } // the phone the game is built for
 		public static bool isEditor { get { return false; } }
 		public static bool isMobilePlatform { get { return false; } }
 		public static string version { get { return "1.1"; } }
@@ -320,10 +333,11 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		public static float time { get; internal set; }
+		internal static double t, ut; // the clocks are summed in double: a float sum of 1/30 s steps falls behind
+		public static float time { get { return (float)t; } }
 		public static float deltaTime { get { return 1f / 30 * timeScale; } }
 		public static float unscaledDeltaTime { get { return 1f / 30; } }
-		public static float unscaledTime { get; internal set; }
+		public static float unscaledTime { get { return (float)ut; } }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float timeSinceLevelLoad { get { return time; } }
 		public static float fixedDeltaTime { get; set; } = .02f;
@@ -365,9 +379,10 @@ namespace UnityEngine
 		public static int touchCount { get { return 0; } }
 		public static bool multiTouchEnabled { get; set; }
 		public static Touch GetTouch(int i) { return new Touch(); }
-		public static bool GetKey(KeyCode k) { return false; }
-		public static bool GetKeyDown(KeyCode k) { return false; }
-		public static bool GetKeyUp(KeyCode k) { return false; }
+		internal static KeyCode pressed; // a key tapped during this frame (the player's "key" command)
+		public static bool GetKey(KeyCode k) { return k == pressed && k != KeyCode.None; }
+		public static bool GetKeyDown(KeyCode k) { return GetKey(k); }
+		public static bool GetKeyUp(KeyCode k) { return GetKey(k); }
 		public static bool GetMouseButton(int b) { return false; }
 		public static bool GetMouseButtonDown(int b) { return false; }
 		public static bool GetMouseButtonUp(int b) { return false; }

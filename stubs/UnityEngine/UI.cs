@@ -74,6 +74,8 @@ namespace UnityEngine.EventSystems
 		public List<Entry> triggers { get { return delegates; } set { delegates = value; } }
 		// Runs the listeners of one event type, as the event system does on a touch.
 		public void Execute(EventTriggerType id, BaseEventData e) { foreach (var x in delegates.ToArray()) if (x.eventID == id) x.callback.Invoke(e); }
+		// a prefab's trigger carries the entries its code hooks: one of each type
+		internal override void Grown() { foreach (EventTriggerType t in Enum.GetValues(typeof(EventTriggerType))) delegates.Add(new Entry { eventID = t }); }
 	}
 }
 
@@ -177,7 +179,7 @@ namespace UnityEngine.UI
 	public class ToggleGroup : UIBehaviour
 	{
 		public bool allowSwitchOff;
-		[NonSerialized] internal List<Toggle> toggles = new List<Toggle>();
+		internal List<Toggle> toggles = new List<Toggle>();
 		public void NotifyToggleOn(Toggle t) { foreach (var o in toggles.ToArray()) if (o != t && o.isOn) o.isOn = false; }
 		public bool AnyTogglesOn() { return toggles.Any(t => t.isOn); }
 		public IEnumerable<Toggle> ActiveToggles() { return toggles.Where(t => t.isOn); }
@@ -264,7 +266,7 @@ namespace UnityEngine.UI
 		public Scrollbar horizontalScrollbar, verticalScrollbar;
 		public Vector2 velocity { get; set; }
 		Vector2 m_pos = new Vector2(0, 1);
-		public Vector2 normalizedPosition { get { return m_pos; } set { if (m_pos == value) return; m_pos = value; onValueChanged.Invoke(value); } }
+		public Vector2 normalizedPosition { get { return m_pos; } set { if (m_pos == value || float.IsNaN(value.x + value.y)) return; m_pos = value; onValueChanged.Invoke(value); } }
 		public float horizontalNormalizedPosition { get { return m_pos.x; } set { normalizedPosition = new Vector2(value, m_pos.y); } }
 		public float verticalNormalizedPosition { get { return m_pos.y; } set { normalizedPosition = new Vector2(m_pos.x, value); } }
 		internal override void Grown() { viewport = (RectTransform)transform.Find("Viewport"); content = (RectTransform)viewport.Find("Content"); }

@@ -71,6 +71,10 @@ namespace DraroMex.Tests
 		// The stand-in server's state of a player, for a test's set-up (level, coins, items...).
 		internal static Servers.P Server(string nick) => Servers.Game.Players.Values.First(p => Servers.J.S(p.Info["nickName"]) == nick);
 
+		// Applies one of the stand-in server's own rules (Grant, AddFighterExp, PutInSlot...) to a player, for set-up.
+		internal static object Srv(string nick, string rule, params object[] a) => typeof(Servers.P).Assembly.GetType("Servers.Game")
+			.GetMethod(rule, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, [new Servers.Ctx { p = Server(nick) }, .. a]);
+
 		// Enters again from the start screen with the saved login, so the client reloads the player from the server.
 		public static void Reenter()
 		{
