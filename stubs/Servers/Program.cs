@@ -16,6 +16,9 @@ public static class Program
     {
         Start(a);
         Console.WriteLine("servers on " + Base + " (appcenter " + Base + "app/, game " + Base + "game/)");
+        // A typed "ahead SECONDS" moves the server clock on, e.g. to try a long pause by hand.
+        for (string l; (l = Console.ReadLine()) != null;)
+            if (l.StartsWith("ahead ") && long.TryParse(l[6..], out long s)) J.Shift += s * 1000;
         Thread.Sleep(Timeout.Infinite);
     }
 
@@ -77,7 +80,7 @@ public static class Program
 // JSON value helpers: the tables may hold numbers as numbers or as strings.
 static class J
 {
-    public static long Shift; // milliseconds the server clock runs ahead of the machine's (set by tests only)
+    public static long Shift; // milliseconds the server clock runs ahead of the machine's (set by tests or the typed "ahead SECONDS")
     public static long Now => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + Shift;
     public static DateTime Local => DateTimeOffset.FromUnixTimeMilliseconds(Now).LocalDateTime;
     public static long Midnight => new DateTimeOffset(Local.Date.AddDays(1)).ToUnixTimeMilliseconds();

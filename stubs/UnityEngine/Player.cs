@@ -173,7 +173,7 @@ namespace UnityEngine
 					var a = src == null ? null : src.comps.OfType<EventTrigger>().FirstOrDefault(); var b = dst == null ? null : dst.comps.OfType<EventTrigger>().FirstOrDefault();
 					if (a == null || b == null) return "cannot drag " + arg + "\n";
 					var d = new PointerEventData { pointerDrag = src, pointerPress = dst };
-					a.Execute(EventTriggerType.BeginDrag, d); a.Execute(EventTriggerType.Drag, d); b.Execute(EventTriggerType.Drop, d); a.Execute(EventTriggerType.EndDrag, d);
+					a.Execute(EventTriggerType.PointerDown, d); a.Execute(EventTriggerType.BeginDrag, d); a.Execute(EventTriggerType.Drag, d); a.Execute(EventTriggerType.PointerUp, d); b.Execute(EventTriggerType.Drop, d); a.Execute(EventTriggerType.EndDrag, d);
 					return "";
 				}
 				case "type":

@@ -84,7 +84,7 @@ namespace DraroMex.Tests
 			Assert.Equal(string.Format(TextData.Instance["speed_x_four_unlock_at_level_and_vip"], 3, 8), Text("txt_information"));
 			Do("wait 3", "click btn_skip_battle");
 			Assert.Equal(string.Format(TextData.Instance["skip_campaign_unlock_at_level_and_vip"], 1, 5), Text("txt_information"));
-			Do("wait 200");
+			Assert.DoesNotContain("error:", Do("wait 200"));
 			Assert.NotNull(Player.Find("img_mission_complete"));
 			Assert.Null(Server(nick).S["_battleDebug"]);
 			Do("click btn_confirm", "click btn_replay", "wait 2", "click btn_skip_battle", "wait 10");

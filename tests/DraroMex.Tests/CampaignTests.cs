@@ -23,7 +23,7 @@ namespace DraroMex.Tests
 			ToChapterOne();
 			Do("click btn_fight", "drag campaign_fighter_self_cell(Clone) campaign_fighter_empty_cell(Clone)#3");
 			Assert.Equal(3, J.I(Server(nick).Of("playerLineupSlots").First(s => J.S(s["fighterId"]) != "")["slotIndex"]));
-			Do("click btn_continue", "wait 200", "click btn_confirm");
+			Assert.DoesNotContain("error:", Do("click btn_continue", "wait 200", "click btn_confirm"));
 			Assert.Equal(TextData.Instance["fight_win_title"], Text("txt_fight_win_title"));
 			Assert.True(new[] { 1, 2, 3 }.All(i => Player.Find("img_star" + i).GetComponent<Image>().enabled));
 			Assert.Equal(3, J.I(Level(nick, "010101")["starCount"]));
@@ -33,17 +33,23 @@ namespace DraroMex.Tests
 			Assert.Equal(GameUtils.GetNameByTypeId("112001"), Text("txt_fighter_name"));
 		}
 
+		// level 1-3 must be won within 10 rounds: a tough but toothless fighter outlasts them, the enemy flees, a dialog tells why
 		[Fact]
-		public void ALostFightOffersTheUpgradeShortcuts()
+		public void AFightLostOnTheRoundLimitEndsWithADialogAndOffersTheUpgradeShortcuts()
 		{
 			string nick = NewPlayer();
-			var f = Server(nick).Of("playerFighters").First();
-			(f["hp"], f["attack"]) = (1, 1);
+			var p = Server(nick);
+			foreach (var k in new[] { "010102", "010103" })
+				p.L("playerLevelDatas").Add(new JsonObject { ["id"] = "l" + k, ["levelKey"] = k, ["dailyAttackCount"] = 0, ["starCount"] = 0, ["updatedAt"] = J.Now });
+			var f = p.Of("playerFighters").First();
+			(p.Info["lastLevelDataKey"], f["hp"], f["attack"]) = ("010103", 100000, 1);
 			Reenter();
 			ToChapterOne();
-			Do("click btn_fight", "click btn_continue", "wait 200", "click btn_confirm");
+			Do("click btn_fight", "click btn_continue", "wait 300");
+			Assert.Equal((TextData.Instance["campaign_killall_round_fail"], "11"), (Text("txt_dialog"), Text("txt_round")));
+			Do("click tutorial_dialog(Clone)", "wait 5", "click btn_confirm");
 			Assert.Equal(TextData.Instance["fight_lose_title"], Text("txt_fight_win_title"));
-			Assert.Equal(0, J.I(Level(nick, "010101")["starCount"]));
+			Assert.Equal(0, J.I(Level(nick, "010103")["starCount"]));
 			Do("click btn_fight_lose");
 			Assert.NotNull(Player.Find("fighter_list(Clone)"));
 		}
@@ -139,10 +145,11 @@ namespace DraroMex.Tests
 		public void RankingListsPlayersByStarsAndShowsOnesLineupReadOnly()
 		{
 			string top = NewPlayer();
-			Server(top).S["playerPveRanking"]["score"] = 999;
+			int best = Servers.Game.Players.Values.Max(p => J.I(p.S["playerPveRanking"]["score"])) + 1;
+			Server(top).S["playerPveRanking"]["score"] = best;
 			NewPlayer();
 			Do("click btn_campaign", "click btn_ranking");
-			Assert.Equal((top, "999"), (Text("txt_player_name"), Text("txt_star_score")));
+			Assert.Equal((top, best.ToString()), (Text("txt_player_name"), Text("txt_star_score")));
 			Do("click btn_check");
 			Assert.Equal(TextData.Instance["warning_please_select_ranking_player"], Text("txt_information"));
 			Do("click campaign_star_ranking_cell(Clone)", "click btn_check");
