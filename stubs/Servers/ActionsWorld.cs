@@ -320,7 +320,7 @@ static partial class Game
     }
 
     // world boss: one boss at a time, its window given at start (--world-boss, else world_boss_begin seconds after midnight, world_boss_duration long), then a day later
-    class Boss { public long Begin, End, Left, PreHp, KilledAt; public int Level = 1; public Dictionary<string, JsonObject> Hits = new(); public JsonArray Reports = new(); public JsonObject LastHit; }
+    class Boss { public long Begin, End, Left, KilledAt; public int Level = 1, N; public Dictionary<string, JsonObject> Hits = new(); public JsonArray Reports = new(); public JsonObject LastHit; public Dictionary<string, (int n, long hp)> Seen = new(); }
     static Boss s_boss, s_lastBoss;
 
     // a new boss for [begin, end) (ms); the one before becomes the last raid (start option and tests)
@@ -329,7 +329,7 @@ static partial class Game
         s_lastBoss = s_boss;
         int level = s_lastBoss == null ? 1 : Math.Min(T.A("world_boss_level_data").Count, s_lastBoss.Level + (s_lastBoss.KilledAt > 0 ? 1 : 0));
         long hp = J.L(T.A("world_boss_level_data").ElementAtOrDefault(level - 1)?["hp"]);
-        s_boss = new Boss { Begin = begin, End = end, Left = hp, PreHp = hp, Level = level };
+        s_boss = new Boss { Begin = begin, End = end, Left = hp, Level = level };
     }
 
     static Boss CurBoss()
@@ -372,8 +372,10 @@ static partial class Game
     {
         var b = CurBoss();
         BossSummary(c, b);
-        (c.r["bossPreHp"], c.r["bossLeftHp"], c.r["nextUpdateTime"], c.r["bossAtkReportList"]) = (b.PreHp, b.Left, J.Now + 10000, b.Reports.DeepClone());
-        b.PreHp = b.Left;
+        // since this player's last look: the HP then and the hits after
+        var (n, pre) = b.Seen.GetValueOrDefault(c.p.Id, (0, b.Left));
+        (c.r["bossPreHp"], c.r["bossLeftHp"], c.r["nextUpdateTime"], c.r["bossAtkReportList"]) = (pre, b.Left, J.Now + 10000, P.Pub(J.Arr(b.Reports.Where(r => J.I(r["_n"]) > n))));
+        b.Seen[c.p.Id] = (b.N, b.Left);
         return 0;
     }
 
@@ -407,7 +409,7 @@ static partial class Game
         c.p["pvpScore"] += pvp;
         c.p["cash"] += cash;
         Info(c);
-        b.Reports.Add(new JsonObject { ["playerNickName"] = J.S(c.p.Info["nickName"]), ["atype"] = ty, ["damage"] = dmg, ["times"] = J.I(m["times"]) });
+        b.Reports.Add(new JsonObject { ["_n"] = ++b.N, ["playerNickName"] = J.S(c.p.Info["nickName"]), ["atype"] = ty, ["damage"] = dmg, ["times"] = J.I(m["times"]) });
         while (b.Reports.Count > 20) b.Reports.RemoveAt(0);
         if (b.Left <= 0) { b.KilledAt = J.Now; b.LastHit = new JsonObject { ["playerId"] = c.p.Id, ["playerNickName"] = J.S(c.p.Info["nickName"]), ["playerLevel"] = c.p["level"], ["damage"] = J.L(m["damage"]) }; }
         (c.r["cmd"], c.r["damage"], c.r["playerWorldBoss"]) = (0, dmg, P.Pub(m));
@@ -522,7 +524,7 @@ static partial class Game
         string owner = J.S(f["playerId"]);
         c.r["cmd"] = 1;
         if (row == null || owner != c.C("ownerId") || owner == c.p.Id) { AllFields(c); return 0; }
-        var mine = Oil.Values.Where(x => J.S(x["playerId"]) == c.p.Id).ToList();
+        var mine = Oil.Keys.ToList().Select(Field).Where(x => J.S(x["playerId"]) == c.p.Id).ToList(); // ended holds released first
         if (mine.Count >= 2 || mine.Any(x => J.I(T.Row("oil_field_data", J.S(x["id"]))["zone"]) == J.I(row["zone"]))) return Bad(c, "one field per zone");
         long price = J.I(row["zone"]) == 1 ? T.Cfg("occupy_oil_field_gold") : 0;
         if (c.CI("costCoin") != price) return Bad(c, "wrong price");

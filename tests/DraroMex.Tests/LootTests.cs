@@ -68,6 +68,7 @@ namespace DraroMex.Tests
 			Assert.Equal(missile, Text("loot_fragment_combine_success(Clone)/txt_fragment_name"));
 			Assert.Empty(p.L("fragmentSelfList"));
 			Assert.Contains(p.Of("playerMissiles"), m => S(m["missileKey"]) == "20002");
+			Assert.Null(p.S["_battleDebug"]);
 
 			(p["pvpEnergy"], p["pvpEnergyFullTime"]) = (1, Servers.J.Now + 19L * 1800000);
 			Reenter();
@@ -90,6 +91,7 @@ namespace DraroMex.Tests
 			var p = Up(nick);
 			Do("click btn_challenge", "click btn_loot_oil_field", "click loot_oil_field_button(Clone)", "click btn_occupy", "wait 300", "click btn_confirm");
 			Assert.Equal(nick, Text("txt_occupy_player"));
+			Assert.Null(p.S["_battleDebug"]);
 			long coins = p["coins"];
 			Do("click btn_extend_occupy");
 			Assert.Equal(TextData.Instance["extend_occupy_successed"], Text("txt_information"));
