@@ -14,13 +14,13 @@ static partial class Game
     }
 
     // a raid or duel: pvp energy, exp and cash, daily-task mark
-    static int Fight(Ctx c, long enemy, long enemyHp, out JsonObject res, int task, JsonObject side = null)
+    static int Fight(Ctx c, out JsonObject res, int task, JsonObject side)
     {
         res = null;
         if (c.p.Of("playerLineupSlots").All(s => J.S(s["fighterId"]) == "")) return 2042;
         if (c.p["pvpEnergy"] < T.Cfg("pvp_energy_cost_per_battle")) return 2039;
         AddEnergy(c, "pvpEnergy", -T.Cfg("pvp_energy_cost_per_battle"));
-        res = side == null ? Battle(Power(c.p), enemy, enemyHp) : Duel(c.p, side);
+        res = Duel(c.p, side);
         bool win = J.I(res["result"]) > 0;
         long exp = win ? T.Cfg("pvp_win_exp") : 0, cash = win ? T.Cfg("pvp_win_cash") : 0;
         (res["playerExp"], res["cash"], res["fighterExp"]) = (exp, cash, exp);
@@ -111,7 +111,7 @@ static partial class Game
         if (p["pvpEnergy"] < T.Cfg("pvp_energy_cost_per_battle")) return 2039;
         if (Locks.TryGetValue(o, out var l) && l.by != p.Id && l.until > J.Now) return 2043;
         var side = o.StartsWith("npc:") ? new JsonObject { ["level"] = NpcLevel(int.Parse(o[4..])).DeepClone() } : new JsonObject { ["player"] = Public(Players[o]) };
-        int err = Fight(c, 0, 0, out var res, 4, side);
+        int err = Fight(c, out var res, 4, side);
         if (err != 0) return err;
         Locks[o] = (p.Id, J.Now + T.Cfg("pvp_defender_lock") * 1000);
         if (o.StartsWith("npc:")) c.r["npcLevelKey"] = J.S(NpcLevel(int.Parse(o[4..]))["id"]);
@@ -436,7 +436,7 @@ static partial class Game
     {
         if (!Players.TryGetValue(c.C("lootPlayerId"), out var o) || o == c.p) return Bad(c, "no such player");
         var f = o.Of("fragmentSelfList").FirstOrDefault(x => J.S(x["typeId"]) == c.C("typeId") && J.I(x["num"]) > 0);
-        int err = Fight(c, 0, 0, out var res, 10, Side(o));
+        int err = Fight(c, out var res, 10, Side(o));
         if (err != 0) return err;
         if (J.I(res["result"]) > 0 && f != null)
         {
@@ -457,7 +457,7 @@ static partial class Game
         var list = new JsonArray();
         for (int i = 0; i < (c.CI("type") == 2 ? 10 : 1); i++)
         {
-            int err = Fight(c, 0, 0, out var res, 10, side);
+            int err = Fight(c, out var res, 10, side);
             if (err != 0) { if (i == 0) return err; break; }
             list.Add(res);
             if (J.I(res["result"]) > 0 && Random.Shared.Next(100) < T.Cfg("loot_npc_rate")) { Fragment(c, c.C("typeId"), 1); break; }
@@ -534,7 +534,7 @@ static partial class Game
         bool win = true;
         if (owner != "-1")
         {
-            err = Fight(c, 0, 0, out var res, -1, Side(Players[owner]));
+            err = Fight(c, out var res, -1, Side(Players[owner]));
             if (err != 0) return err;
             c.r["result"] = res;
             win = J.I(res["result"]) > 0;

@@ -447,18 +447,4 @@ static partial class Game
         if (ld != null && !J.SameDay(J.L(ld["updatedAt"]))) { ld["dailyAttackCount"] = 0; ld["updatedAt"] = J.Now; c.Up("updatedLevelDatas", ld); }
         return ld;
     }
-
-    // --- plain battle outcome: total hp+attack+defence of the lineup against the enemy's ---
-    static long Power(P p) => p.Of("playerLineupSlots").Select(s => p.Find("playerFighters", J.S(s["fighterId"])))
-        .Where(f => f != null).Sum(f => J.L(f["hp"]) + J.L(f["attack"]) + J.L(f["defence"]));
-
-    static JsonObject Battle(long mine, long enemy, long enemyHp)
-    {
-        int stars = mine < enemy ? 0 : mine >= 2 * enemy ? 3 : mine * 2 >= 3 * enemy ? 2 : 1;
-        return new JsonObject
-        {
-            ["result"] = stars, ["battleDamage"] = stars > 0 ? enemyHp : enemyHp * mine / Math.Max(1, enemy),
-            ["battleSeed"] = Random.Shared.NextInt64(1, int.MaxValue)
-        };
-    }
 }

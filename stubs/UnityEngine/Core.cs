@@ -53,7 +53,7 @@ namespace UnityEngine
 	public class GameObject : Object
 	{
 		[NonSerialized] internal List<Component> comps = new List<Component>();
-		[NonSerialized] internal bool asset, grows, inScene;
+		[NonSerialized] internal bool asset, grows, inScene, placed;
 		internal static List<GameObject> roots = new List<GameObject>();
 		bool m_active = true;
 		public string tag = "Untagged";
@@ -172,7 +172,7 @@ namespace UnityEngine
 
 		internal GameObject CloneTree(Dictionary<object, object> map, Transform parent)
 		{
-			var g = new GameObject(name, false) { tag = tag, layer = layer, m_active = m_active, grows = Grows };
+			var g = new GameObject(name, false) { tag = tag, layer = layer, m_active = m_active, grows = Grows, placed = placed };
 			if (parent != null) { roots.Remove(g); g.transform.parent_ = parent; parent.children.Add(g.transform); }
 			map[this] = g; map[transform] = g.transform;
 			foreach (var c in comps.Skip(1)) { var n = (Component)Activator.CreateInstance(c.GetType(), true); n.go = g; g.comps.Add(n); map[c] = n; }
@@ -366,13 +366,14 @@ namespace UnityEngine
 		public int GetSiblingIndex() { return parent_ == null ? 0 : parent_.children.IndexOf(this); }
 		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 
-		// A path of child names; under a prefab a missing child is created as a blank active node.
+		// A path of child names; under a prefab a missing child is the node of that name its view placed deeper, else a new blank active node.
 		public Transform Find(string path)
 		{
 			var t = this;
 			foreach (var n in path.Split('/'))
 			{
 				var c = t.children.FirstOrDefault(x => x.name == n);
+				if (c == null && t.gameObject.Grows) c = t.gameObject.Tree().FirstOrDefault(x => x.placed && x.name == n)?.transform;
 				if (c == null && t.gameObject.Grows) { c = new GameObject(n, t.gameObject.asset) { grows = true }.transform; c.SetParent(t, false); }
 				if (c == null) return null;
 				t = c;

@@ -259,6 +259,7 @@ namespace UnityEngine
 				{
 					var spec = s_views[v][node];
 					var n = node == "" ? g : g.transform.Find(node).gameObject;
+					n.placed = node.Contains('/');
 					if (spec.ContainsKey("add"))
 						foreach (JsonData c in spec["add"])
 						{

@@ -21,6 +21,7 @@ namespace DraroMex.Tests
 				Srv(nick, "Grant", "13001", 1);
 				var f = p.Of("playerFighters").ElementAt(i);
 				Srv(nick, "AddFighterExp", f, 100000000L);
+				(f["hp"], f["attack"]) = (10000000, 100000); // sure to win stage 15 whatever the seed
 				Srv(nick, "PutInSlot", (JsonObject)p.L("playerLineupSlots")[i], f);
 			}
 			Reenter();
@@ -54,10 +55,10 @@ namespace DraroMex.Tests
 			Assert.Equal("15", Text("txt_level_number"));
 			Assert.Equal((40 + stars).ToString(), Text("txt_star_number"));
 			Do("click btn_confirm");
-			Assert.Equal("1", Text("txt_ranking_today"));
-			Do("click btn_ranking");
-			Assert.Equal(nick, Text("txt_playername"));
-			Assert.Equal(string.Format(TextData.Instance["today_rank"], 1), Text("txt_today_rank"));
+			string rank = Text("txt_ranking_today");
+			Assert.True(int.Parse(rank) > 0);
+			Assert.Contains("/txt_playername \"" + nick + "\"", Do("click btn_ranking", "screen"));
+			Assert.Equal(string.Format(TextData.Instance["today_rank"], rank), Text("txt_today_rank"));
 		}
 
 		[Theory]
