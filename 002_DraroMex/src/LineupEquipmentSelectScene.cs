@@ -54,8 +54,7 @@ public class LineupEquipmentSelectScene : Scene {
         m_contentList.SetScrollRect(m_scrollRect);
         
         m_panDownIconRight = FindChildObject("pan_downicon_right");
-        // Both fields point to the same object.
-        m_panDownIconLeft = FindChildObject("pan_downicon_right");
+        m_panDownIconLeft = FindChildObject("pan_downicon_left");
 
         AddButtonAction("btn_back", () => {
             SceneManager.Instance.GoBack();

@@ -60,7 +60,7 @@ public class LineupMissileSelectScene : Britero.Scene
         m_contentList.SetScrollRect(m_scrollRect);
 
         m_panDownIconRight = FindChildObject("pan_downicon_right");
-        m_panDownIconLeft = FindChildObject("pan_downicon_right");
+        m_panDownIconLeft = FindChildObject("pan_downicon_left");
 
         AddButtonAction("btn_back", () =>
         {
