@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using Britero;
 using UnityEngine;
@@ -10,6 +11,8 @@ namespace DraroMex.Tests
 	// J12 arena duels and J13 its exchange shop: HomeScene -> ChallengeHomeScene -> UIUtils.EnterArena -> ArenaBaseScene.
 	public class ArenaTests : System.IDisposable
 	{
+		// Each test starts on a ladder of NPCs alone and no defender locked, whatever other tests' players (strong or locked) did before.
+		public ArenaTests() { foreach (var f in new[] { "Arena", "Locks" }) ((dynamic)typeof(Servers.Game).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear(); }
 		// Leaves the arena, so its refresh timer does not fetch for the next test's player during its logout.
 		public void Dispose() => Do("click btn_back");
 

@@ -12,9 +12,9 @@ namespace DraroMex.Tests
 	{
 		static string T(string key, params object[] a) => string.Format(TextData.Instance[key], a);
 
-		// the server clock at 12:00 (players can be looted from 10:00 on), NPCs always dropping their fragment
+		// the server clock at 12:00 (players can be looted from 10:00 on), NPCs always dropping their fragment, every oil field free
 		readonly JsonNode m_rate;
-		public LootTests() { Start(); Servers.J.Shift = (long)(DateTime.Today.AddHours(12) - DateTime.Now).TotalMilliseconds; m_rate = Servers.T.Srv["config"]["loot_npc_rate"].DeepClone(); Servers.T.Srv["config"]["loot_npc_rate"] = 100; }
+		public LootTests() { Start(); ((dynamic)typeof(Servers.Game).GetField("Oil", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear(); Servers.J.Shift = (long)(DateTime.Today.AddHours(12) - DateTime.Now).TotalMilliseconds; m_rate = Servers.T.Srv["config"]["loot_npc_rate"].DeepClone(); Servers.T.Srv["config"]["loot_npc_rate"] = 100; }
 		public void Dispose() { Servers.J.Shift = 0; Servers.T.Srv["config"]["loot_npc_rate"] = m_rate; }
 
 		// a level 6 player, with a strong fighter when asked, re-entered
