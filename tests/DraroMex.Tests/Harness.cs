@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -45,6 +46,33 @@ namespace DraroMex.Tests
 			Start();
 			Game.Instance.ExitToServerList();
 			Player.Settle();
+		}
+
+		// The game from its splash screen again, as after a start of the program.
+		public static void Restart()
+		{
+			ToStart();
+			Britero.SceneManager.Instance.ChangeToScene("SplashScene", null, null);
+			Player.Settle();
+		}
+
+		// Runs a test in a channel build (SDK login) from the splash screen, then goes back to the own-account build.
+		public static void InChannel(string channel, Action test)
+		{
+			var field = typeof(SDKTools).GetField("s_channel", BindingFlags.NonPublic | BindingFlags.Static);
+			try
+			{
+				field.SetValue(null, channel);
+				Restart();
+				test();
+			}
+			finally
+			{
+				Application.quitRequested = false;
+				field.SetValue(null, "00000000_ADWUYOU");
+				typeof(supersdkUnity.SuperSDKUnity3D).GetField("androidJavaObject", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+				Restart();
+			}
 		}
 
 		// A new account registered through RegisterScene; the start screen then shows it logged in.

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static DraroMex.Tests.Harness;
@@ -13,13 +12,6 @@ namespace DraroMex.Tests
 	public class SessionTests
 	{
 		// The start again from the splash, as Game.Start ends (the AppCenter reloads its saved file).
-		static void Restart()
-		{
-			ToStart();
-			Britero.SceneManager.Instance.ChangeToScene("SplashScene", null, null);
-			Player.Settle();
-		}
-
 		// The player program itself, started with this home folder against the test's servers; returns what it printed.
 		static string Child(string home, params string[] commands)
 		{
@@ -107,12 +99,8 @@ namespace DraroMex.Tests
 		[Fact]
 		public void ChannelBuildLogsInEntersAndExitsThroughTheSdk()
 		{
-			ToStart();
-			var channel = typeof(SDKTools).GetField("s_channel", BindingFlags.NonPublic | BindingFlags.Static);
-			try
+			InChannel("10000009_ADSESSION", () =>
 			{
-				channel.SetValue(null, "10000009_ADSESSION");
-				Restart();
 				Assert.NotNull(Player.Find("startPageChannel(Clone)"));
 				Assert.Contains("param=0;param=0;funName=showFloatButton", SuperSDKAndroid.Calls);
 				Do("click btn_enter", "click tutorial_choose_first_fighter_cell(Clone)#2", "click btn_confirm", "type input_name Chan", "click btn_confirm", "wait 200");
@@ -121,14 +109,7 @@ namespace DraroMex.Tests
 				Assert.Equal("10000009_ADSESSION:default", DraroMex.AppCenter.Instance.GetSavedUserName());
 				Do("key Escape");
 				Assert.True(Application.quitRequested);
-			}
-			finally
-			{
-				Application.quitRequested = false;
-				channel.SetValue(null, "00000000_ADWUYOU");
-				typeof(supersdkUnity.SuperSDKUnity3D).GetField("androidJavaObject", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-				Restart();
-			}
+			});
 		}
 
 		[Fact]

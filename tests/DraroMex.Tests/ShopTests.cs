@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static DraroMex.Tests.Harness;
@@ -12,8 +11,7 @@ namespace DraroMex.Tests
 		// grants on the stand-in server as a drop would, then re-enters so the client loads them
 		static void Give(string nick, params (string key, int n)[] gifts)
 		{
-			var grant = typeof(Servers.Game).GetMethod("Grant", BindingFlags.NonPublic | BindingFlags.Static);
-			foreach (var (key, n) in gifts) grant.Invoke(null, new object[] { new Servers.Ctx { p = Server(nick) }, key, n });
+			foreach (var (key, n) in gifts) Srv(nick, "Grant", key, n);
 			Reenter();
 		}
 		static int Items(string nick, string key) => Server(nick).Of("playerItems").Where(x => Servers.J.S(x["itemKey"]) == key).Sum(x => Servers.J.I(x["count"]));
@@ -74,38 +72,28 @@ namespace DraroMex.Tests
 		[Fact]
 		public void RechargeThroughTheSdkIsUnpaidUntilTheTestPays()
 		{
-			ToStart();
-			var channel = typeof(SDKTools).GetField("s_channel", BindingFlags.NonPublic | BindingFlags.Static);
-			try
+			InChannel("10000010_ADSHOP", () =>
 			{
-				channel.SetValue(null, "10000010_ADSHOP");
-				Britero.SceneManager.Instance.ChangeToScene("SplashScene", null, null);
-				Player.Settle();
-				Do("click btn_enter", "click tutorial_choose_first_fighter_cell(Clone)#2", "click btn_confirm", "type input_name Shopper", "click btn_confirm", "wait 200");
-				Do("click btn_blackmarket", "toggle toggle_recharge");
-				Assert.Equal(string.Format(T("my_vip"), 0, 100, 1), Text("txt_my_vip"));
-				Assert.Equal(DraroMex.PayCenter.Instance.PayItems.Count, Screen().Split('\n').Count(l => l.EndsWith("/btn_recharge [button]")));
-				Do("click btn_recharge", "wait 1");
-				Assert.Equal(T("pay_fail_buy"), Text("txt_information"));
-				Assert.Null(Player.Find("waitingScreen(Clone)"));
-				Assert.Equal(500, Server("Shopper")["coins"]);
-				SuperSDKAndroid.Paid = Servers.Game.Paid = true;
-				Do("wait 3", "click btn_recharge", "wait 1");
-				Assert.Equal(T("pay_success"), Text("txt_content"));
-				Assert.Equal("560", Text("txt_gold"));
-				Do("click btn_confirm", "click btn_get");
-				Assert.Equal(2, Server("Shopper")["firstPayState"]);
-				Assert.Null(Player.Find("blackmarket_first_recharge_gift(Clone)"));
-			}
-			finally
-			{
-				SuperSDKAndroid.Paid = Servers.Game.Paid = false;
-				channel.SetValue(null, "00000000_ADWUYOU");
-				typeof(supersdkUnity.SuperSDKUnity3D).GetField("androidJavaObject", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-				ToStart();
-				Britero.SceneManager.Instance.ChangeToScene("SplashScene", null, null);
-				Player.Settle();
-			}
+				try
+				{
+					Do("click btn_enter", "click tutorial_choose_first_fighter_cell(Clone)#2", "click btn_confirm", "type input_name Shopper", "click btn_confirm", "wait 200");
+					Do("click btn_blackmarket", "toggle toggle_recharge");
+					Assert.Equal(string.Format(T("my_vip"), 0, 100, 1), Text("txt_my_vip"));
+					Assert.Equal(DraroMex.PayCenter.Instance.PayItems.Count, Screen().Split('\n').Count(l => l.EndsWith("/btn_recharge [button]")));
+					Do("click btn_recharge", "wait 1");
+					Assert.Equal(T("pay_fail_buy"), Text("txt_information"));
+					Assert.Null(Player.Find("waitingScreen(Clone)"));
+					Assert.Equal(500, Server("Shopper")["coins"]);
+					SuperSDKAndroid.Paid = Servers.Game.Paid = true;
+					Do("wait 3", "click btn_recharge", "wait 1");
+					Assert.Equal(T("pay_success"), Text("txt_content"));
+					Assert.Equal("560", Text("txt_gold"));
+					Do("click btn_confirm", "click btn_get");
+					Assert.Equal(2, Server("Shopper")["firstPayState"]);
+					Assert.Null(Player.Find("blackmarket_first_recharge_gift(Clone)"));
+				}
+				finally { SuperSDKAndroid.Paid = Servers.Game.Paid = false; }
+			});
 		}
 
 		// Without a channel the SDK is never initialised: no answer comes and the waiting screen stays, so here the test answers as the SDK would.
