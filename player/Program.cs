@@ -7,7 +7,7 @@ public static class Program
 	// The main scene: canvases, camera, SDK callback root, and the objects holding the game's singletons.
 	public static void BuildMainScene(string appCenterUrl)
 	{
-		if (appCenterUrl != null) Config.APPCENTER_URL = appCenterUrl;
+		Config.APPCENTER_URL = appCenterUrl;
 		new GameObject("Main Camera", typeof(Camera), typeof(Blur)).tag = "MainCamera";
 		new GameObject("Canvas", typeof(Canvas));
 		new GameObject("PopupCanvas", typeof(Canvas)).GetComponent<Canvas>().sortingOrder = 1;

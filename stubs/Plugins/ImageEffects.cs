@@ -11,6 +11,4 @@ public class ImageEffectBase : MonoBehaviour
 public class Blur : MonoBehaviour
 {
 	public int iterations = 3;
-	public float blurSpread = 0.6f;
-	public Shader blurShader;
 }

@@ -195,6 +195,8 @@ static partial class Game
         return 0;
     }
 
+    // a bonus row's "bonusIdList" and "numList" as an award string
+    static string Bonus(JsonNode b) => string.Join(",", J.S(b["bonusIdList"]).Split(',').Zip(J.S(b["numList"]).Split(','), (k, n) => k + ":" + n));
     static JsonObject Act(Ctx c) { c.Whole("activity"); return (JsonObject)c.p.S["activity"]; }
 
     static int getLevelUpBonus(Ctx c)
@@ -203,7 +205,7 @@ static partial class Game
         var b = a["actLevelUpBonusData"].AsArray().Where(x => J.I(x["needLevel"]) > J.I(a["levelUpAwardStatus"])).MinBy(x => J.I(x["needLevel"]));
         if (b == null || J.I(b["needLevel"]) > c.p["level"]) return 2026;
         a["levelUpAwardStatus"] = J.I(b["needLevel"]);
-        GrantAll(c, string.Join(",", J.S(b["bonusIdList"]).Split(',').Zip(J.S(b["numList"]).Split(','), (k, n) => k + ":" + n)));
+        GrantAll(c, Bonus(b));
         return 0;
     }
 
@@ -214,7 +216,7 @@ static partial class Game
         var b = a["actUserRegisterBonusData"].AsArray().ElementAtOrDefault(st);
         if (b == null || J.I(a["loginCount"]) <= st) return Bad(c, "nothing to collect");
         a["userRegisterAwardStatus"] = st + 1;
-        GrantAll(c, string.Join(",", J.S(b["bonusIdList"]).Split(',').Zip(J.S(b["numList"]).Split(','), (k, n) => k + ":" + n)));
+        GrantAll(c, Bonus(b));
         return 0;
     }
 
@@ -384,8 +386,8 @@ static partial class Game
     static int updatePlayerInfoNickName(Ctx c)
     {
         string nick = c.C("nickName").Trim();
-        if (nick == "" || nick.Any(char.IsControl)) return 5002;
-        if (Players.Values.Any(p => J.S(p.Info["nickName"]) == nick)) return 2001;
+        int err = NickError(nick);
+        if (err != 0) return err;
         if (ItemCount(c.p, "210027") < 1) return Bad(c, "no rename card");
         AddItem(c, "210027", -1);
         c.p.Info["nickName"] = nick;

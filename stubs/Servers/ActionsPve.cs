@@ -23,8 +23,8 @@ static partial class Game
     {
         string nick = c.C("nickName").Trim(), key = c.C("fighterKey");
         if (Players.Values.Any(p => J.S(p.Info["userCenterId"]) == c.C("userCenterId"))) return Bad(c, "player exists");
-        if (nick == "" || nick.Any(char.IsControl)) return 5002;
-        if (Players.Values.Any(p => J.S(p.Info["nickName"]) == nick)) return 2001;
+        int err = NickError(nick);
+        if (err != 0) return err;
         if (!J.S(T.CfgN("init_select_fighters")).Split(',').Contains(key)) return Bad(c, "fighter not offered");
         c.p = NewPlayer(c.C("userCenterId"), nick, key);
         Players[c.p.Id] = c.p;
@@ -32,13 +32,14 @@ static partial class Game
         return 0;
     }
 
+    static int NickError(string nick) => nick == "" || nick.Any(char.IsControl) ? 5002 : Players.Values.Any(p => J.S(p.Info["nickName"]) == nick) ? 2001 : 0;
+
     static int checkPlayerCoins(Ctx c) { Info(c); return 0; }
 
     static int getPlayerByPlayerId(Ctx c)
     {
         if (!Players.TryGetValue(c.C("playerId"), out var o)) return Bad(c, "no such player");
-        foreach (var k in new[] { "playerInfo", "playerFighters", "playerMissiles", "playerEquipments", "playerLineupSlots", "playerWingPosition", "playerResearchs", "playerAchievements" })
-            c.r[k] = P.Pub(o.S[k]);
+        c.r = Public(o);
         return 0;
     }
 
@@ -105,9 +106,7 @@ static partial class Game
                     c.Up("updatedChapterDatas", cd);
                 }
                 c.Up("updatedLevelDatas", ld);
-                p["cash"] += cash;
-                AddPlayerExp(c, exp);
-                foreach (var f in p.Of("playerLineupSlots").Select(s => p.Find("playerFighters", J.S(s["fighterId"]))).Where(f => f != null)) AddFighterExp(c, f, exp);
+                Gain(c, exp, cash);
                 var drops = J.Pairs(J.S(lv["item_drop"])).ToList();
                 if (drops.Count > 0)
                 {
@@ -121,6 +120,13 @@ static partial class Game
         }
         c.r["result"] = results;
         return 0;
+    }
+
+    static void Gain(Ctx c, long exp, long cash)
+    {
+        c.p["cash"] += cash;
+        AddPlayerExp(c, exp);
+        foreach (var f in c.p.Of("playerLineupSlots").Select(s => c.p.Find("playerFighters", J.S(s["fighterId"]))).Where(f => f != null)) AddFighterExp(c, f, exp);
     }
 
     // the level fought by the game's own battle rules; stars on a win: by rounds for round-limited goals (60% / 80% / all of the limit), else 3
@@ -174,7 +180,7 @@ static partial class Game
         if (cd == null || J.I(cd["energyRewardState"]) != 0 || J.I(cd["currentChapterStarCount"]) < J.I(cd["chapterStarCountMax"])) return Bad(c, "reward not available");
         cd["energyRewardState"] = 1;
         c.Up("updatedChapterDatas", cd);
-        AddEnergy(c, "pveEnergy", J.L(T.Row("chapter_data", c.C("chapterKey"))?["energy_reward"] ?? T.CfgN("chapter_energy_reward")));
+        AddEnergy(c, "pveEnergy", J.L(T.Row("chapter_data", c.C("chapterKey"))?["energy_reward"]));
         return 0;
     }
 

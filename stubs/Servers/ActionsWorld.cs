@@ -20,22 +20,20 @@ static partial class Game
         if (c.p.Of("playerLineupSlots").All(s => J.S(s["fighterId"]) == "")) return 2042;
         if (c.p["pvpEnergy"] < T.Cfg("pvp_energy_cost_per_battle")) return 2039;
         AddEnergy(c, "pvpEnergy", -T.Cfg("pvp_energy_cost_per_battle"));
-        res = Duel(c.p, side);
+        res = Duel(Side(c.p), side);
         bool win = J.I(res["result"]) > 0;
         long exp = win ? T.Cfg("pvp_win_exp") : 0, cash = win ? T.Cfg("pvp_win_cash") : 0;
         (res["playerExp"], res["cash"], res["fighterExp"]) = (exp, cash, exp);
-        c.p["cash"] += cash;
-        AddPlayerExp(c, exp);
-        foreach (var f in c.p.Of("playerLineupSlots").Select(s => c.p.Find("playerFighters", J.S(s["fighterId"]))).Where(f => f != null)) AddFighterExp(c, f, exp);
+        Gain(c, exp, cash);
         Mark(c, task);
         return 0;
     }
 
-    // my lineup against a side by the game's own battle rules; a win earns 3 stars less one per fighter lost, at least 1
-    static JsonObject Duel(P p, JsonObject side)
+    // my side against a side by the game's own battle rules; a win earns 3 stars less one per fighter lost, at least 1
+    static JsonObject Duel(JsonObject my, JsonObject side)
     {
         long seed = NewSeed();
-        var b = RunBattle(seed, Side(p), side);
+        var b = RunBattle(seed, my, side);
         return new JsonObject { ["result"] = b.winSide != 0 ? 0 : Math.Max(1, 3 - b.lost), ["battleDamage"] = b.damage, ["battleSeed"] = seed };
     }
 
@@ -110,12 +108,13 @@ static partial class Game
         string o = Arena[d - 1];
         if (p["pvpEnergy"] < T.Cfg("pvp_energy_cost_per_battle")) return 2039;
         if (Locks.TryGetValue(o, out var l) && l.by != p.Id && l.until > J.Now) return 2043;
-        var side = o.StartsWith("npc:") ? new JsonObject { ["level"] = NpcLevel(int.Parse(o[4..])).DeepClone() } : new JsonObject { ["player"] = Public(Players[o]) };
+        bool npc = o.StartsWith("npc:");
+        var side = npc ? new JsonObject { ["level"] = NpcLevel(int.Parse(o[4..])).DeepClone() } : new JsonObject { ["player"] = Public(Players[o]) };
         int err = Fight(c, out var res, 4, side);
         if (err != 0) return err;
         Locks[o] = (p.Id, J.Now + T.Cfg("pvp_defender_lock") * 1000);
-        if (o.StartsWith("npc:")) c.r["npcLevelKey"] = J.S(NpcLevel(int.Parse(o[4..]))["id"]);
-        else c.r["enemyPlayer"] = Public(Players[o]);
+        if (npc) c.r["npcLevelKey"] = J.S(side["level"]["id"]);
+        else c.r["enemyPlayer"] = side["player"].DeepClone();
         p["pvpDailyCount"]++;
         p["pvpUpdatedAt"] = J.Now;
         if (J.I(res["result"]) > 0)
@@ -275,12 +274,10 @@ static partial class Game
         int i = c.CI("enemyIndex"), lvl = J.I(b["battleLevelCurrent"]), ty = J.I(b["type"]);
         var e = b["enemyIdList"].AsArray().ElementAtOrDefault(i);
         if (J.I(b["bloodWarStartFlag"]) != 1 || e == null || J.I(b["rewardFlag"]) == 1 || J.I(b["upgradeFlag"]) == 1) return Bad(c, "no fight now");
-        // both sides as BloodWarChooseDifficultyScene builds them; a win earns 3 stars less one per fighter lost, at least 1
-        long seed = NewSeed();
-        var r = RunBattle(seed, new JsonObject { ["player"] = c.p.Snapshot(), ["count"] = J.I(e["playerCount"]), ["buffs"] = b["attributeUpgradePercentList"].DeepClone() },
+        // both sides as BloodWarChooseDifficultyScene builds them
+        var res = Duel(new JsonObject { ["player"] = c.p.Snapshot(), ["count"] = J.I(e["playerCount"]), ["buffs"] = b["attributeUpgradePercentList"].DeepClone() },
             new JsonObject { ["bloodWar"] = new JsonArray(lvl, J.S(e["id"]), J.I(e["enemyCount"]), ty, lvl) });
-        int stars = r.winSide != 0 ? 0 : Math.Max(1, 3 - r.lost);
-        var res = new JsonObject { ["result"] = stars, ["battleDamage"] = r.damage, ["battleSeed"] = seed };
+        int stars = J.I(res["result"]);
         if (stars > 0)
         {
             int gain = stars * (i + 1);

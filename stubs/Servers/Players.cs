@@ -123,7 +123,7 @@ static partial class Game
         p.S["activity"] = new JsonObject
         {
             ["signCount"] = 0, ["loginCount"] = 1, ["playerDailyTimes"] = new JsonObject(), ["userRegisterAwardStatus"] = 0, ["levelUpAwardStatus"] = 0,
-            ["nextPveEnergyGetTime"] = NextSupply(), ["_loginDay"] = now, ["_signDay"] = 0,
+            ["nextPveEnergyGetTime"] = NextSupply(), ["_loginDay"] = now,
             ["actUserRegisterBonusData"] = T.Srv["actUserRegisterBonusData"].DeepClone(), ["actLevelUpBonusData"] = T.Srv["actLevelUpBonusData"].DeepClone(),
             ["actSignInBonusData"] = T.Srv["actSignInBonusData"].DeepClone()
         };
@@ -157,8 +157,8 @@ static partial class Game
     // --- per-request upkeep: energy regained over time, daily counters ---
     static void Refresh(Ctx c)
     {
-        Regen(c.p, "pveEnergy", "energy_restore_time");
-        Regen(c.p, "pvpEnergy", "stamina_restore_time");
+        Regen(c.p, "pveEnergy");
+        Regen(c.p, "pvpEnergy");
         var a = (JsonObject)c.p.S["activity"];
         if (!J.SameDay(J.L(a["_loginDay"])))
         {
@@ -172,19 +172,20 @@ static partial class Game
     }
 
     // energy k: current value and the time it is full again (cur = max - ceil((fullTime - now) / step))
-    static void Regen(P p, string k, string stepKey)
+    static long Max(P p, string k) => p["max" + char.ToUpper(k[0]) + k[1..]];
+    static long Step(string k) => T.Cfg(k == "pveEnergy" ? "energy_restore_time" : "stamina_restore_time") * 1000;
+    static void Regen(P p, string k)
     {
-        long now = J.Now, max = p["max" + char.ToUpper(k[0]) + k[1..]], full = p[k + "FullTime"], step = T.Cfg(stepKey) * 1000;
+        long now = J.Now, max = Max(p, k), full = p[k + "FullTime"], step = Step(k);
         if (p[k] >= max) return;
         p[k] = now >= full ? max : Math.Max(p[k], max - (full - now + step - 1) / step);
     }
 
     static void AddEnergy(Ctx c, string k, long n)
     {
-        long max = c.p["max" + char.ToUpper(k[0]) + k[1..]], step = T.Cfg(k == "pveEnergy" ? "energy_restore_time" : "stamina_restore_time") * 1000;
-        long v = Math.Max(0, c.p[k] + n);
+        long max = Max(c.p, k), v = Math.Max(0, c.p[k] + n);
         c.p[k] = v;
-        c.p[k + "FullTime"] = v >= max ? J.Now : J.Now + (max - v) * step;
+        c.p[k + "FullTime"] = v >= max ? J.Now : J.Now + (max - v) * Step(k);
         Info(c);
     }
 

@@ -8,16 +8,12 @@ using System.Reflection;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum HideFlags { None, HideAndDontSave = 61 }
-	public enum Space { World, Self }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	public class Object
 	{
 		[NonSerialized] internal bool destroyed;
 		string m_name = "";
 		public virtual string name { get { return m_name; } set { m_name = value; } }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		static bool Dead(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 		public static implicit operator bool(Object o) { return !Dead(o); }
@@ -29,12 +25,7 @@ namespace UnityEngine
 
 		public static void Destroy(Object o, float t = 0) { if (!Dead(o)) Player.destroyQueue.Add(o); }
 		public static void DestroyImmediate(Object o) { Player.DestroyNow(o); }
-		public static void DontDestroyOnLoad(Object o) { }
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object FindObjectOfType(Type t) { return GameObject.All().Where(g => g.activeInHierarchy).SelectMany(g => g.comps).FirstOrDefault(c => t.IsInstanceOfType(c)); }
 		public static Object Instantiate(Object o) { return Clone(o); }
-		public static Object Instantiate(Object o, Vector3 pos, Quaternion rot) { var c = Clone(o); var t = c is GameObject g ? g.transform : ((Component)c).transform; t.position = pos; t.rotation = rot; return c; }
-		public static Object Instantiate(Object o, Transform parent) { var c = Clone(o); (c is GameObject g ? g.transform : ((Component)c).transform).SetParent(parent, false); return c; }
 		public static T Instantiate<T>(T o) where T : Object { return (T)Clone(o); }
 
 		static Object Clone(Object o)
@@ -72,10 +63,8 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_active; } }
 		public bool activeInHierarchy { get { return inScene && !destroyed && m_active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public bool Grows { get { return grows || (transform.parent != null && transform.parent.gameObject.Grows); } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool v)
 		{
@@ -139,18 +128,14 @@ namespace UnityEngine
 		{
 			return Tree().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.comps.OfType<T>()).ToArray();
 		}
-		public T GetComponentInParent<T>() { for (var t = transform; t != null; t = t.parent) { var c = t.gameObject.comps.OfType<T>().FirstOrDefault(); if (c != null) return c; } return default(T); }
 
-		public void SendMessage(string method, object value = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { Send(method, value, o, true); }
-		public void SendMessage(string method, SendMessageOptions o) { Send(method, null, o, false); }
-		internal void Send(string method, object value = null, SendMessageOptions o = SendMessageOptions.DontRequireReceiver, bool hasArg = false)
+		public void SendMessage(string method, object value = null, SendMessageOptions o = SendMessageOptions.RequireReceiver)
 		{
 			bool got = false;
 			if (activeInHierarchy)
-				foreach (var b in comps.OfType<MonoBehaviour>().ToArray()) got |= b.Call(method, value, hasArg);
+				foreach (var b in comps.OfType<MonoBehaviour>().ToArray()) got |= b.Call(method, value);
 			if (!got && o == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
 		}
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { foreach (var g in Tree().ToArray()) g.Send(method, value, SendMessageOptions.DontRequireReceiver, true); }
 
 		public static GameObject Find(string path)
 		{
@@ -166,9 +151,7 @@ namespace UnityEngine
 			return null;
 		}
 		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return All().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
-		public static GameObject CreatePrimitive(PrimitiveType t) { return new GameObject(t.ToString()); }
 
 		internal GameObject CloneTree(Dictionary<object, object> map, Transform parent)
 		{
@@ -188,7 +171,7 @@ namespace UnityEngine
 				bool mine = t.Assembly == typeof(GameObject).Assembly;
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType) || !(mine || f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+					if (f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType) || !(mine || f.IsPublic)) continue;
 					f.SetValue(d, CopyValue(f.GetValue(s), map));
 				}
 			}
@@ -214,16 +197,11 @@ namespace UnityEngine
 		public Transform transform { get { return go.transform; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string t) { return go.tag == t; }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type t) { return go.GetComponent(t); }
-		public Component GetComponent(string t) { return go.GetComponent(t); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool inactive = false) { return go.GetComponentInChildren<T>(inactive); }
 		public T[] GetComponentsInChildren<T>(bool inactive = false) { return go.GetComponentsInChildren<T>(inactive); }
-		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 		public void SendMessage(string m, object v = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { go.SendMessage(m, v, o); }
-		public void BroadcastMessage(string m, object v = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(m, v, o); }
 	}
 
 	public class Behaviour : Component
@@ -246,7 +224,6 @@ namespace UnityEngine
 	{
 		static Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
 		[NonSerialized] internal List<Coroutine> routines = new List<Coroutine>();
-		public bool useGUILayout { get; set; }
 
 		internal static MethodInfo Method(Type t, string n)
 		{
@@ -255,7 +232,7 @@ namespace UnityEngine
 				m = x.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).FirstOrDefault(i => i.Name == n && i.GetParameters().Length <= 1);
 			return s_methods[(t, n)] = m;
 		}
-		internal bool Call(string name, object arg = null, bool hasArg = false)
+		internal bool Call(string name, object arg = null)
 		{
 			var m = Method(GetType(), name);
 			if (m == null) return false;
@@ -276,22 +253,14 @@ namespace UnityEngine
 			c.Step();
 			return c;
 		}
-		public Coroutine StartCoroutine(string method) { var m = Method(GetType(), method); return StartCoroutine((IEnumerator)m.Invoke(this, null)); }
 		public void StopCoroutine(Coroutine c) { if (c != null) c.Stop(); }
-		public void StopCoroutine(IEnumerator e) { foreach (var c in routines.ToArray()) if (c.stack.Contains(e)) c.Stop(); }
-		public void StopCoroutine(string method) { foreach (var c in routines.ToArray()) if (c.stack.Last().GetType().Name.Contains("<" + method + ">")) c.Stop(); }
 		public void StopAllCoroutines() { foreach (var c in routines.ToArray()) c.Stop(); }
-		public void Invoke(string method, float time) { StartCoroutine(Later(method, time)); }
-		IEnumerator Later(string method, float time) { yield return new WaitForSeconds(time); Call(method); }
-		public void CancelInvoke() { foreach (var c in routines.ToArray()) if (c.stack.Last().GetType().Name.Contains("<Later>")) c.Stop(); }
-		public static void print(object m) { Debug.Log(m); }
 	}
 
 	public class YieldInstruction { }
 	public class WaitForEndOfFrame : YieldInstruction { }
-	public class WaitForFixedUpdate : YieldInstruction { }
 	public class WaitForSeconds : YieldInstruction { internal float s; public WaitForSeconds(float seconds) { s = seconds; } }
-	public class AsyncOperation : YieldInstruction { public bool isDone { get { return true; } } public float progress { get { return 1; } } }
+	public class AsyncOperation : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction
 	{
@@ -338,17 +307,10 @@ namespace UnityEngine
 		public Quaternion localRotation = Quaternion.identity;
 		public Vector3 position { get { return parent_ == null ? localPosition : parent_.position + localPosition; } set { localPosition = parent_ == null ? value : value - parent_.position; } }
 		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
-		public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
-		public Vector3 lossyScale { get { return localScale; } }
-		public Vector3 forward { get { return Vector3.forward; } }
-		public Vector3 up { get { return Vector3.up; } }
-		public Vector3 right { get { return Vector3.right; } }
 		public Transform parent { get { return parent_; } set { SetParent(value); } }
-		public Transform root { get { return parent_ == null ? this : parent_.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int i) { return children[i]; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parent_) if (t == p) return true; return false; }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -362,9 +324,6 @@ namespace UnityEngine
 		}
 		public void SetAsLastSibling() { if (parent_ != null) { parent_.children.Remove(this); parent_.children.Add(this); } }
 		public void SetAsFirstSibling() { if (parent_ != null) { parent_.children.Remove(this); parent_.children.Insert(0, this); } }
-		public void SetSiblingIndex(int i) { if (parent_ != null) { parent_.children.Remove(this); parent_.children.Insert(Math.Min(i, parent_.children.Count), this); } }
-		public int GetSiblingIndex() { return parent_ == null ? 0 : parent_.children.IndexOf(this); }
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 
 		// A path of child names; under a prefab a missing child is the node of that name its view placed deeper, else a new blank active node.
 		public Transform Find(string path)
@@ -383,12 +342,6 @@ namespace UnityEngine
 		public Transform FindChild(string path) { return Find(path); }
 
 		public void Translate(Vector3 v) { localPosition += v; }
-		public void Translate(float x, float y, float z) { localPosition += new Vector3(x, y, z); }
-		public void Rotate(Vector3 e) { localEulerAngles += e; }
 		public void Rotate(float x, float y, float z) { localEulerAngles += new Vector3(x, y, z); }
-		public void LookAt(Transform t) { }
-		public void LookAt(Vector3 p) { }
-		public Vector3 TransformPoint(Vector3 p) { return position + p; }
-		public Vector3 InverseTransformPoint(Vector3 p) { return p - position; }
 	}
 }

@@ -90,7 +90,7 @@ namespace UnityEngine
 			}
 		}
 		static bool s_paused;
-		public static void Pause(bool paused) { s_paused = paused; foreach (var g in GameObject.All().ToArray()) g.Send("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver, true); }
+		public static void Pause(bool paused) { s_paused = paused; foreach (var g in GameObject.All().ToArray()) g.SendMessage("OnApplicationPause", paused, SendMessageOptions.DontRequireReceiver); }
 
 		// The canvases' active objects, topmost screen first (canvases by sorting order, their last child first).
 		static IEnumerable<GameObject> UiObjects()
@@ -172,7 +172,7 @@ namespace UnityEngine
 					var src = Find(ns[0]); var dst = ns.Length > 1 ? Find(ns[1]) : null;
 					var a = src == null ? null : src.comps.OfType<EventTrigger>().FirstOrDefault(); var b = dst == null ? null : dst.comps.OfType<EventTrigger>().FirstOrDefault();
 					if (a == null || b == null) return "cannot drag " + arg + "\n";
-					var d = new PointerEventData { pointerDrag = src, pointerPress = dst };
+					var d = new PointerEventData { pointerPress = dst };
 					a.Execute(EventTriggerType.PointerDown, d); a.Execute(EventTriggerType.BeginDrag, d); a.Execute(EventTriggerType.Drag, d); a.Execute(EventTriggerType.PointerUp, d); b.Execute(EventTriggerType.Drop, d); a.Execute(EventTriggerType.EndDrag, d);
 					return "";
 				}

@@ -12,45 +12,21 @@ namespace UnityEngine
 	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 	public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
 	public enum KeyCode { None = 0, Escape = 27, Space = 32, Return = 13, Mouse0 = 323 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum SystemLanguage { Chinese = 6, English = 10, ChineseSimplified = 40 }
 
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 
 	// Art is not shipped: these load as blank placeholders.
-	public class Texture : Object { public int width = 1, height = 1; public FilterMode filterMode; public TextureWrapMode wrapMode; }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
+	public class Texture : Object { public int width = 1, height = 1; }
 	public class Texture2D : Texture
 	{
 		public Texture2D(int w, int h) { width = w; height = h; }
-		public Texture2D(int w, int h, TextureFormat f, bool mip) : this(w, h) { }
-		public bool LoadImage(byte[] data) { return data != null; }
-		public void Apply() { }
-		public void SetPixel(int x, int y, Color c) { }
-		public Color GetPixel(int x, int y) { return Color.white; }
-		public void ReadPixels(Rect r, int x, int y) { }
-		public byte[] EncodeToPNG() { return new byte[0]; }
 	}
 	public class RenderTexture : Texture
 	{
 		public RenderTexture(int w, int h, int depth) { width = w; height = h; }
-		public static RenderTexture active { get; set; }
-		public static RenderTexture GetTemporary(int w, int h, int depth = 0) { return new RenderTexture(w, h, depth); }
-		public static void ReleaseTemporary(RenderTexture t) { }
-		public bool Create() { return true; }
-		public void Release() { }
 	}
-	public class Sprite : Object
-	{
-		public Texture2D texture { get; internal set; }
-		public Rect rect { get; internal set; }
-		public static Sprite Create(Texture2D t, Rect r, Vector2 pivot) { return new Sprite { texture = t, rect = r }; }
-	}
+	public class Sprite : Object { }
 	public class Shader : Object { public static Shader Find(string n) { return new Shader { name = n }; } public bool isSupported { get { return true; } } }
 	public class Material : Object
 	{
@@ -58,51 +34,29 @@ namespace UnityEngine
 		public Material(Shader s) { shader = s; }
 		public Material(Material m) { shader = m.shader; m_props = new Dictionary<string, object>(m.m_props); }
 		public Shader shader { get; set; }
-		public Color color { get; set; }
-		public Texture mainTexture { get; set; }
 		public void SetTexture(string n, Texture t) { m_props[n] = t; }
 		public void SetFloat(string n, float v) { m_props[n] = v; }
-		public void SetColor(string n, Color v) { m_props[n] = v; }
-		public void SetVector(string n, Vector4 v) { m_props[n] = v; }
 		public float GetFloat(string n) { return m_props.TryGetValue(n, out var v) ? (float)v : 0; }
 		public Texture GetTexture(string n) { return m_props.TryGetValue(n, out var v) ? v as Texture : null; }
 	}
 	public class AudioClip : Object { public float length { get { return 0; } } }
 	public class Font : Object { }
-	public class Mesh : Object { }
-	public class AnimationClip : Object { public float length { get { return 0; } } }
-	public class RuntimeAnimatorController : Object { }
 	public class TextAsset : Object
 	{
 		internal byte[] data = new byte[0];
 		public string text { get { return Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); } }
-		public byte[] bytes { get { return data; } }
 	}
 
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public Material material, sharedMaterial;
-		public Material[] materials = new Material[0], sharedMaterials = new Material[0];
-		public int sortingOrder, sortingLayerID;
-		public string sortingLayerName;
 	}
-	public class MeshRenderer : Renderer { }
-	public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
-	public class ParticleSystem : Component { public void Play() { } public void Stop() { } public bool isPlaying { get { return false; } } }
 	public class Light : Behaviour { public float intensity = 1, range = 10; public Color color = Color.white; }
 	public class Camera : Behaviour
 	{
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public Color backgroundColor = Color.black;
-		public float fieldOfView = 60, orthographicSize = 5, depth, nearClipPlane = .3f, farClipPlane = 1000, aspect = 16f / 9;
-		public bool orthographic;
-		public int cullingMask = -1;
 		public RenderTexture targetTexture;
-		public static Camera main { get { var g = GameObject.FindWithTag("MainCamera") ?? GameObject.Find("Main Camera"); return g == null ? null : g.GetComponent<Camera>(); } }
-		public static Camera[] allCameras { get { return GameObject.All().Where(g => g.activeInHierarchy).SelectMany(g => g.comps.OfType<Camera>()).Where(c => c.enabled).ToArray(); } }
 		public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
-		public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
 		public Vector3 WorldToViewportPoint(Vector3 p) { return p; }
 		public Vector3 ViewportToScreenPoint(Vector3 p) { return new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z); }
 		public int pixelWidth { get { return Screen.width; } }
@@ -115,17 +69,13 @@ namespace UnityEngine
 			for (int i = 0; i < fx.Length; i++) { var dst = i == fx.Length - 1 ? targetTexture : new RenderTexture(pixelWidth, pixelHeight, 0); fx[i].m.Invoke(fx[i].b, new object[] { src, dst }); src = dst; }
 		}
 	}
-	public class AudioListener : Behaviour { public static float volume { get; set; } = 1; public static bool pause { get; set; } }
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1, pitch = 1, time;
-		public bool loop, mute, playOnAwake = true;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = clip != null; }
 		public void Stop() { isPlaying = false; }
 		public void Pause() { isPlaying = false; }
-		public void PlayOneShot(AudioClip c, float v = 1) { }
 		public static void PlayClipAtPoint(AudioClip c, Vector3 p, float v = 1) { }
 	}
 
@@ -133,11 +83,8 @@ namespace UnityEngine
 	{
 		internal string name;
 		public int nameHash { get { return Animator.StringToHash(name ?? ""); } }
-		public int fullPathHash { get { return nameHash; } }
-		public int shortNameHash { get { return nameHash; } }
 		public float normalizedTime { get; internal set; }
 		public float length { get { return 1; } }
-		public bool loop { get { return false; } }
 		public bool IsName(string n) { return n == name || n == "Base Layer." + name; }
 	}
 
@@ -149,9 +96,6 @@ namespace UnityEngine
 		[NonSerialized] string m_state, m_msg;
 		[NonSerialized] int m_due;
 		[NonSerialized] Dictionary<string, object> m_params = new Dictionary<string, object>();
-		public float speed = 1;
-		public bool applyRootMotion;
-		public RuntimeAnimatorController runtimeAnimatorController;
 		public static int StringToHash(string n) { int h = 0; foreach (char c in n) h = h * 31 + c; return h; }
 
 		// A view gives trigger -> "Message", or -> [state, message, seconds]; "entry" is the state played on enable.
@@ -172,7 +116,7 @@ namespace UnityEngine
 			if (Time.frameCount < m_due) return;
 			pending.Remove(this);
 			var msg = m_msg; m_msg = null;
-			if (msg != null && isActiveAndEnabled) go.Send(msg);
+			if (msg != null && isActiveAndEnabled) go.SendMessage(msg, null, SendMessageOptions.DontRequireReceiver);
 		}
 
 		public void SetTrigger(string t)
@@ -185,29 +129,14 @@ namespace UnityEngine
 		public void Play(int hash, int layer = -1, float time = 0) { Play(states.Values.Select(x => x[0]).Append(m_state).FirstOrDefault(n => n != null && StringToHash(n) == hash) ?? m_state, layer, time); }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { name = m_state, normalizedTime = Time.frameCount >= m_due ? 1 : 0 }; }
 		public void SetBool(string n, bool v) { m_params[n] = v; }
-		public bool GetBool(string n) { return m_params.TryGetValue(n, out var v) && (bool)v; }
-		public void SetInteger(string n, int v) { m_params[n] = v; }
-		public int GetInteger(string n) { return m_params.TryGetValue(n, out var v) ? (int)v : 0; }
 		public void SetFloat(string n, float v) { m_params[n] = v; }
 		public float GetFloat(string n) { return m_params.TryGetValue(n, out var v) ? (float)v : 0; }
-		public void Rebind() { }
-		public void Update(float dt) { }
 	}
 
-	public class AnimationState { public float time, speed = 1, normalizedTime; public AnimationClip clip; public string name; }
 	public class Animation : Behaviour
 	{
-		public AnimationClip clip;
-		public bool playAutomatically = true;
-		public bool isPlaying { get { return false; } }
-		public AnimationState this[string n] { get { return new AnimationState { name = n, clip = clip }; } }
 		public bool Play() { return true; }
-		public bool Play(string n) { return true; }
 		public void Stop() { }
-		public void Stop(string n) { }
-		public void Rewind() { }
-		public void Sample() { }
-		public void CrossFade(string n) { }
 	}
 
 	public static class Graphics
@@ -216,8 +145,7 @@ namespace UnityEngine
 		public static void Blit(Texture s, RenderTexture d) { Blits.Add((s, d, null)); }
 		public static void Blit(Texture s, RenderTexture d, Material m, int pass = -1) { Blits.Add((s, d, m == null ? null : new Material(m))); }
 	}
-	public static class RenderSettings { public static Material skybox; public static bool fog; public static FogMode fogMode; public static Color fogColor, ambientLight; public static float fogStartDistance, fogEndDistance, fogDensity; }
-	public static class QualitySettings { public static int vSyncCount, antiAliasing; }
+	public static class RenderSettings { public static Material skybox; public static bool fog; public static FogMode fogMode; public static Color fogColor; public static float fogStartDistance, fogEndDistance; }
 
 	public static class Resources
 	{
@@ -243,7 +171,6 @@ namespace UnityEngine
 			if (o != null) o.name = Path.GetFileName(path);
 			return s_cache[key] = o;
 		}
-		public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }
 		public static void UnloadAsset(Object o) { }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 
@@ -294,14 +221,7 @@ namespace UnityEngine
 		internal static void Reset() { s_data = null; }
 		static void Set(string k, object v) { Data[k] = v; Save(); }
 		public static void SetInt(string k, int v) { Set(k, v); }
-		public static void SetFloat(string k, float v) { Set(k, (double)v); }
-		public static void SetString(string k, string v) { Set(k, v); }
 		public static int GetInt(string k, int d = 0) { return Data.TryGetValue(k, out var v) && v is int i ? i : d; }
-		public static float GetFloat(string k, float d = 0) { return Data.TryGetValue(k, out var v) && v is double f ? (float)f : d; }
-		public static string GetString(string k, string d = "") { return Data.TryGetValue(k, out var v) && v is string s ? s : d; }
-		public static bool HasKey(string k) { return Data.ContainsKey(k); }
-		public static void DeleteKey(string k) { Data.Remove(k); Save(); }
-		public static void DeleteAll() { Data.Clear(); Save(); }
 		public static void Save() { Directory.CreateDirectory(Application.persistentDataPath); File.WriteAllText(FilePath, JsonMapper.ToJson(Data)); }
 	}
 
@@ -314,22 +234,11 @@ namespace UnityEngine
 			get { return s_data ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile, Environment.SpecialFolderOption.DoNotVerify), ".draromex"); }
 			set { s_data = value; PlayerPrefs.Reset(); }
 		}
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } } // the phone the game is built for
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static string version { get { return "1.1"; } }
-		public static int targetFrameRate { get; set; } = 30;
-		public static bool runInBackground { get; set; }
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.ChineseSimplified; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static List<string> openedUrls = new List<string>();
 		public static bool quitRequested;
 		public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL " + url); }
 		public static void Quit() { quitRequested = true; }
-		public static void LoadLevel(string n) { }
 	}
 
 	public static class Time
@@ -338,10 +247,7 @@ namespace UnityEngine
 		public static float time { get { return (float)t; } }
 		public static float deltaTime { get { return 1f / 30 * timeScale; } }
 		public static float unscaledDeltaTime { get { return 1f / 30; } }
-		public static float unscaledTime { get { return (float)ut; } }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return time; } }
-		public static float fixedDeltaTime { get; set; } = .02f;
+		public static float realtimeSinceStartup { get { return (float)ut; } }
 		public static float timeScale { get; set; } = 1;
 		public static int frameCount { get; internal set; }
 	}
@@ -351,54 +257,28 @@ namespace UnityEngine
 		public static List<string> errors = new List<string>();
 		public static bool verbose = Environment.GetEnvironmentVariable("UNITY_LOG") == "1";
 		public static void Log(object m) { if (verbose) Console.Error.WriteLine(m); }
-		public static void LogFormat(string f, params object[] a) { Log(string.Format(f, a)); }
-		public static void LogWarning(object m) { Log(m); }
 		public static void LogError(object m) { errors.Add("" + m); Console.Error.WriteLine("ERROR " + m); }
-		public static void LogErrorFormat(string f, params object[] a) { LogError(string.Format(f, a)); }
 		public static void LogException(Exception e) { LogError(e); }
-		public static void Assert(bool c) { if (!c) LogError("Assertion failed"); }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
 	}
 
-	public struct Resolution { public int width, height, refreshRate; }
+	public struct Resolution { public int width, height; }
 	public static class Screen
 	{
 		public static int width { get { return 1280; } }
 		public static int height { get { return 720; } }
-		public static float dpi { get { return 160; } }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 30 }; } }
-		public static bool fullScreen { get; set; }
-		public static int sleepTimeout { get; set; }
-		public static void SetResolution(int w, int h, bool full) { }
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 	}
-	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public struct Touch { public int fingerId; public Vector2 position, deltaPosition; public TouchPhase phase; }
 	public static class Input
 	{
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static int touchCount { get { return 0; } }
-		public static bool multiTouchEnabled { get; set; }
-		public static Touch GetTouch(int i) { return new Touch(); }
 		internal static KeyCode pressed; // a key tapped during this frame (the player's "key" command)
-		public static bool GetKey(KeyCode k) { return k == pressed && k != KeyCode.None; }
-		public static bool GetKeyDown(KeyCode k) { return GetKey(k); }
-		public static bool GetKeyUp(KeyCode k) { return GetKey(k); }
-		public static bool GetMouseButton(int b) { return false; }
-		public static bool GetMouseButtonDown(int b) { return false; }
-		public static bool GetMouseButtonUp(int b) { return false; }
+		public static bool GetKeyUp(KeyCode k) { return k == pressed && k != KeyCode.None; }
 	}
 	public static class SystemInfo
 	{
 		public static string deviceUniqueIdentifier { get { return "headless-" + Environment.MachineName; } }
 		public static string deviceModel { get { return "Headless"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static int systemMemorySize { get { return 4096; } }
-		public static bool supportsImageEffects { get { return true; } }
-		public static bool supportsRenderTextures { get { return true; } }
 	}
-	public static class Handheld { public static void Vibrate() { } }
 
 	public class GUIStyle { public int fontSize; public TextAnchor alignment; public GUIStyleState normal = new GUIStyleState(); }
 	public class GUIStyleState { public Color textColor; }
@@ -407,8 +287,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene { public string name { get { return "Main"; } } public bool IsValid() { return true; } }
-	public static class SceneManager { public static Scene GetActiveScene() { return new Scene(); } public static void LoadScene(string n) { } }
+	public static class SceneManager { }
 }
 
 namespace UnityEngine.SocialPlatforms

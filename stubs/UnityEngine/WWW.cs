@@ -13,7 +13,6 @@ namespace UnityEngine
 	{
 		List<KeyValuePair<string, string>> m_fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string k, string v) { m_fields.Add(new KeyValuePair<string, string>(k, v)); }
-		public void AddField(string k, int v) { AddField(k, v.ToString()); }
 		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", m_fields.Select(f => WWW.EscapeURL(f.Key) + "=" + WWW.EscapeURL(f.Value)))); } }
 		public Dictionary<string, string> headers { get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; } }
 	}
@@ -56,14 +55,10 @@ namespace UnityEngine
 			});
 		}
 		public bool isDone { get { return m_done; } }
-		public float progress { get { return m_done ? 1 : 0; } }
 		public string error { get { return m_done ? m_error : null; } }
-		public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
 		public string text { get { return m_done ? Encoding.UTF8.GetString(m_bytes) : ""; } }
-		public Texture2D texture { get { return new Texture2D(1, 1); } }
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }
-		public static string UnEscapeURL(string s) { return System.Net.WebUtility.UrlDecode(s); }
 	}
 
 	public delegate void AndroidJavaRunnable();
@@ -81,10 +76,7 @@ namespace UnityEngine
 		}
 		public void Call(string m, params object[] a) { Do(m, a); }
 		public T Call<T>(string m, params object[] a) { var r = Do(m, a); return r is T t ? t : default(T); }
-		public void CallStatic(string m, params object[] a) { Do(m, a); }
-		public T CallStatic<T>(string m, params object[] a) { var r = Do(m, a); return r is T t ? t : default(T); }
 		public T GetStatic<T>(string f) { var r = Do("get:" + f, new object[0]); return r is T t ? t : typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + f) : default(T); }
-		public T Get<T>(string f) { return GetStatic<T>(f); }
 		public void Dispose() { }
 	}
 	public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }
