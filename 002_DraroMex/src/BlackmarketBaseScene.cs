@@ -325,9 +325,17 @@ public class BlackmarketBaseScene : Scene
 		}
 	}
 
+	/// <summary>
+	/// Without the channel SDK (own-account build) no pay can be answered: turning this tab on only
+	/// shows a prompt, and does not set m_currentTab, the toggle state or the panel.
+	/// </summary>
 	private void OnTabRecharge(bool isOn)
 	{
-		if(isOn)
+		if(isOn && !SDKTools.UseChannelLogin())
+		{
+			UIUtils.ShowPrompt (this, "recharge_close");
+		}
+		else if(isOn)
 		{
 			m_currentTab = TabType.RECHARGE;
 			m_toggleRecharge.isOn = isOn;

@@ -110,11 +110,11 @@ public class Game : MonoBehaviour
         this.ucUser = user;
         HttpManager.SuccessHandler onSuccess = delegate(LitJson.JsonData data) {
              
+            GameData.Instance.CurrentPlayerData.UpdateAll (data);
             TalkingGameManager.SetAccount ();
             TalkingGameManager.SetLevel ();
             TalkingGameManager.SetGameServer ();
 
-            GameData.Instance.CurrentPlayerData.UpdateAll (data);
             // The player id is set only after UpdateAll, since it is read from the freshly parsed
             // data.
             HttpManager.Instance.PlayerId = GameData.Instance.CurrentPlayerData.mPlayerInfo.id;

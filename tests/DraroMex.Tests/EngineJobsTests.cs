@@ -87,9 +87,14 @@ namespace DraroMex.Tests
 			TalkingDataGA.Events.Clear();
 			Do("pause 5");
 			Assert.Equal(new[] { "OnEnd", "OnStart YOUR_TALKINGDATA_APP_ID 00000000_ADWUYOU" }, TalkingDataGA.Events.Take(2));
+			// a new run of the program has no account yet: entering records the returning player's account, level and server
+			typeof(TalkingGameManager).GetField("s_account", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			TalkingDataGA.Events.Clear();
 			Reenter();
 			var s = DraroMex.AppCenter.Instance.CurrentServer;
-			Assert.Contains(TalkingDataGA.Events, e => e.StartsWith("SetGameServer ") && e.EndsWith($" {s["name"]}_{s["serverId"]}_{s["subServerId"]}"));
+			var me = GameData.Instance.MyPlayerData.mPlayerInfo;
+			Assert.Equal(new[] { $"SetAccount {me.id}", $"SetLevel {me.id} 2", $"SetGameServer {me.id} {s["name"]}_{s["serverId"]}_{s["subServerId"]}" },
+				TalkingDataGA.Events.Where(e => e.StartsWith("Set")).Distinct());
 		}
 
 		[Fact]

@@ -38,8 +38,12 @@ namespace DraroMex.Tests
 			Assert.Equal("50", Text("txt_coin_used_junior"));
 			Do("click btn_senior_blackmarket", "click btn_search_ten");
 			Assert.Equal("2700", Text("txt_coins"));
+			// the own-account build starts no SDK to pay through: its recharge tab only tells so, and the VIP tab still lists the levels
 			Do("click btn_recharge");
-			Assert.NotNull(Player.Find("blackmarket_recharge_list(Clone)"));
+			Assert.Equal(T("recharge_close"), Text("txt_information"));
+			Assert.Null(Player.Find("blackmarket_recharge_list(Clone)"));
+			Do("wait 3", "toggle toggle_vip");
+			Assert.Equal(4, Screen().Split('\n').Count(l => l.EndsWith("blackmarket_vip_cell(Clone)")));
 			Server(nick)["coins"] = 3000;
 			Reenter();
 			Do("click btn_blackmarket", "click btn_senior_blackmarket", "click btn_search_ten", "wait 11");
@@ -84,6 +88,20 @@ namespace DraroMex.Tests
 					Assert.Equal(T("pay_fail_buy"), Text("txt_information"));
 					Assert.Null(Player.Find("waitingScreen(Clone)"));
 					Assert.Equal(500, Server("Shopper")["coins"]);
+					// the SDK's other answers to the same pay
+					var sdk = GameObject.Find("UI Root").GetComponent<SDKCallback>();
+					Do("wait 3");
+					sdk.SuperSDKPayCallback("8:{}");
+					Player.Settle();
+					Assert.Equal(T("supersdk_pay_wait_check"), Text("txt_content"));
+					Do("click btn_confirm");
+					sdk.SuperSDKPayCallback("7:{}");
+					Player.Settle();
+					Assert.Equal(T("supersdk_paying"), Text("txt_content"));
+					Do("click btn_confirm");
+					sdk.SuperSDKPayCallback("2:{}");
+					Player.Settle();
+					Assert.Null(Player.Find("txt_content"));
 					SuperSDKAndroid.Paid = Servers.Game.Paid = true;
 					Do("wait 3", "click btn_recharge", "wait 1");
 					Assert.Equal(T("pay_success"), Text("txt_content"));
@@ -94,29 +112,6 @@ namespace DraroMex.Tests
 				}
 				finally { SuperSDKAndroid.Paid = Servers.Game.Paid = false; }
 			});
-		}
-
-		// Without a channel the SDK is never initialised: no answer comes and the waiting screen stays, so here the test answers as the SDK would.
-		[Fact]
-		public void EachPayAnswerIsHandledAsTheCodeSays()
-		{
-			NewPlayer();
-			Do("click btn_blackmarket", "toggle toggle_recharge", "click btn_recharge", "wait 5");
-			Assert.NotNull(Player.Find("waitingScreen(Clone)"));
-			var sdk = GameObject.Find("UI Root").GetComponent<SDKCallback>();
-			sdk.SuperSDKPayCallback("8:{}");
-			Player.Settle();
-			Assert.Null(Player.Find("waitingScreen(Clone)"));
-			Assert.Equal(T("supersdk_pay_wait_check"), Text("txt_content"));
-			Do("click btn_confirm", "click btn_recharge");
-			sdk.SuperSDKPayCallback("7:{}");
-			Player.Settle();
-			Assert.Equal(T("supersdk_paying"), Text("txt_content"));
-			Do("click btn_confirm", "click btn_recharge");
-			sdk.SuperSDKPayCallback("2:{}");
-			Player.Settle();
-			Assert.Null(Player.Find("waitingScreen(Clone)"));
-			Assert.Null(Player.Find("txt_content"));
 		}
 
 		[Fact]
