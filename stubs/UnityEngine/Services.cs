@@ -197,6 +197,7 @@ namespace UnityEngine
 					if (spec.ContainsKey("anim")) n.GetComponent<Animator>().Configure(spec["anim"]);
 					if (spec.ContainsKey("active")) n.SetActive((bool)spec["active"]);
 					if (spec.ContainsKey("tag")) n.tag = (string)spec["tag"];
+					if (spec.ContainsKey("size")) ((RectTransform)n.transform).sizeDelta = new Vector2((int)spec["size"][0], (int)spec["size"][1]);
 					if (spec.ContainsKey("group")) n.GetComponent<UI.Toggle>().group = g.transform.Find((string)spec["group"]).GetComponent<UI.ToggleGroup>();
 				}
 			}
