@@ -103,6 +103,7 @@ static partial class Game
                     ld["starCount"] = J.I(res["result"]);
                     cd["currentChapterStarCount"] = J.I(cd["currentChapterStarCount"]) + gain;
                     p.S["playerPveRanking"]["score"] = J.I(p.S["playerPveRanking"]["score"]) + gain;
+                    c.Whole("playerPveRanking");
                     c.Up("updatedChapterDatas", cd);
                 }
                 c.Up("updatedLevelDatas", ld);

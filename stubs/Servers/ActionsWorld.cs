@@ -80,10 +80,12 @@ static partial class Game
         if (!J.SameDay(J.L(st["_day"]))) { st["dailyBuyCount"] = string.Join(",", Enumerable.Repeat("0", n)); st["_day"] = J.Now; }
         if (J.S(st["totalBuyCount"]) == "") st["totalBuyCount"] = string.Join(",", Enumerable.Repeat("0", n));
         st["maxRank"] = Math.Min(J.I(st["maxRank"]), me);
-        if (p["nextPvpScoreGetTime"] <= J.Now) // the rank's point award, once per interval
+        long iv = T.Cfg("pvp_score_interval") * 1000, due = p["nextPvpScoreGetTime"];
+        if (due <= J.Now) // the rank's point award, once per whole interval passed
         {
-            if (p["nextPvpScoreGetTime"] > 0) p["pvpScore"] += J.L(T.Rows("pvp_point_award_data").FirstOrDefault(r => J.I(r["start_rank"]) <= me && me <= J.I(r["end_rank"]))?["point_award"]);
-            p["nextPvpScoreGetTime"] = J.Now + T.Cfg("pvp_score_interval") * 1000;
+            long k = due > 0 ? (J.Now - due) / iv + 1 : 0;
+            p["pvpScore"] += k * J.L(T.Rows("pvp_point_award_data").FirstOrDefault(r => J.I(r["start_rank"]) <= me && me <= J.I(r["end_rank"]))?["point_award"]);
+            p["nextPvpScoreGetTime"] = due > 0 ? due + k * iv : J.Now + iv;
         }
         p.S["playerPvpState"] = new JsonObject
         {
@@ -379,7 +381,8 @@ static partial class Game
     static int getLastBattleInfo(Ctx c)
     {
         var b = CurBoss();
-        BossSummary(c, J.Now >= b.Begin ? b : s_lastBoss ?? b);
+        if ((J.Now >= b.Begin ? b : s_lastBoss) is not Boss last) { c.Msg = "no raid has ended yet"; return 1; } // no summary: the client's callers pass no onFail, so no ranking opens
+        BossSummary(c, last);
         return 0;
     }
 
@@ -502,8 +505,8 @@ static partial class Game
     static void Report(P p, int rtype, string field, string name, long oil)
     {
         if (!OilReports.TryGetValue(p.Id, out var l)) OilReports[p.Id] = l = new JsonArray();
-        l.Insert(0, new JsonObject { ["rtype"] = rtype, ["oilFieldId"] = field, ["occupyName"] = name, ["oilNum"] = oil, ["reportTime"] = J.Now });
-        while (l.Count > 20) l.RemoveAt(l.Count - 1);
+        l.Add(new JsonObject { ["rtype"] = rtype, ["oilFieldId"] = field, ["occupyName"] = name, ["oilNum"] = oil, ["reportTime"] = J.Now }); // the client shows the last entry on top
+        while (l.Count > 20) l.RemoveAt(0);
     }
 
     static void AllFields(Ctx c)

@@ -132,6 +132,7 @@ static partial class Game
         p.S["playerPveRanking"] = new JsonObject { ["myRank"] = 0, ["score"] = 0, ["nextUpdateTime"] = 0 };
         var m = T.Srv["welcomeMail"];
         if (m != null) Mail(p, 1, J.S(m["message"]), J.S(m["content"]));
+        if ((m = T.Srv["welcomeSystemMail"]) != null) Mail(p, 0, J.S(m["message"]), J.S(m["content"]));
         var c = new Ctx { p = p };
         UnlockLevel(c, J.S(p.Info["lastLevelDataKey"]));
         LevelChanged(c);
@@ -409,7 +410,22 @@ static partial class Game
             if (award.Count > 1) AddEnergy(c, "pvpEnergy", award[1].Item2);
             LevelChanged(c);
         }
+        Achievements(c);
         Info(c);
+    }
+
+    // type 0 of achievement_type: the levels whose player level and exp in it (param % 10000: level * 100 + exp, as the client reads it) are reached;
+    // momentum: the bonus_total of each type's level reached
+    static void Achievements(Ctx c)
+    {
+        var p = c.p;
+        var rows = T.Rows("achievement_type").ToList();
+        var got = J.S(p.S["playerAchievements"]).Split(',').Select(int.Parse).ToArray();
+        long mine = p["level"] * 100 + Math.Min(99, p["exp"] - J.L(Lvl(p)["exp"]));
+        got[0] = rows.Count(r => J.I(r["type"]) == 0 && J.I(r["param"]) % 10000 <= mine);
+        p.S["playerAchievements"] = string.Join(",", got);
+        p["momentum"] = rows.Where(r => J.I(r["level"]) == got[J.I(r["type"])]).Sum(r => J.L(r["bonus_total"]));
+        c.Whole("playerAchievements");
     }
 
     static void LevelChanged(Ctx c)

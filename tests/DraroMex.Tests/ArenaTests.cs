@@ -117,16 +117,16 @@ namespace DraroMex.Tests
 			Assert.Equal(TextData.Instance["defender_locked"], Text("txt_information"));
 		}
 
-		// ArenaRefreshTimeUpdate fetches getPvpInfo once nextPvpScoreGetTime passes, and the server pays the rank's points.
+		// ArenaRefreshTimeUpdate fetches getPvpInfo once nextPvpScoreGetTime passes, and the server pays the rank's points for each whole interval passed.
 		[Fact]
 		public void RefreshTimerPaysTheRanksPoints()
 		{
 			var p = ToArena(NewPlayer());
 			int award = BattleDataMgr.Instance.GetPvpPointAward(Rank);
-			Servers.J.Shift += 601000;
-			try { Do("wait 601"); } finally { Servers.J.Shift -= 601000; }
-			Assert.Equal(award, p["pvpScore"]);
-			Assert.Equal(award, GameData.Instance.MyPlayerData.mPlayerInfo.pvpScore);
+			Servers.J.Shift += 1801000;
+			try { Do("wait 1801"); } finally { Servers.J.Shift -= 1801000; }
+			Assert.Equal(3 * award, p["pvpScore"]);
+			Assert.Equal(3 * award, GameData.Instance.MyPlayerData.mPlayerInfo.pvpScore);
 		}
 	}
 }

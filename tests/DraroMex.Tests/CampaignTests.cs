@@ -20,7 +20,7 @@ namespace DraroMex.Tests
 		public void NewPlayerFightsLevelOneFromTheLineupScreenAndGetsStarsAndAwards()
 		{
 			string nick = NewPlayer();
-			ToChapterOne();
+			Do("click btn_campaign", "click btn_ranking", "click btn_back", "click btn_chapter"); // the ranking fetched once: not again within its refresh time
 			Do("click btn_fight", "drag campaign_fighter_self_cell(Clone) campaign_fighter_empty_cell(Clone)#3");
 			Assert.Equal(3, J.I(Server(nick).Of("playerLineupSlots").First(s => J.S(s["fighterId"]) != "")["slotIndex"]));
 			Assert.DoesNotContain("error:", Do("click btn_continue", "wait 200", "click btn_confirm"));
@@ -31,6 +31,8 @@ namespace DraroMex.Tests
 			Assert.Equal(("10100", "520"), (Text("txt_cash"), Text("txt_gold"))); // level 2's award: 20 coins
 			Do("click btn_continue");
 			Assert.Equal(GameUtils.GetNameByTypeId("112001"), Text("txt_fighter_name"));
+			Do("click btn_continue", "click btn_back", "click btn_ranking");
+			Assert.Equal("3", Text("txt_now_get_star"));
 		}
 
 		// level 1-3 must be won within 10 rounds: a tough but toothless fighter outlasts them, the enemy flees, a dialog tells why
@@ -52,6 +54,23 @@ namespace DraroMex.Tests
 			Assert.Equal(0, J.I(Level(nick, "010103")["starCount"]));
 			Do("click btn_fight_lose");
 			Assert.NotNull(Player.Find("fighter_list(Clone)"));
+		}
+
+		// level 1-4 is a boss level: its warning plays out before round 1, then the fight runs on to its popup
+		[Fact]
+		public void ABossLevelShowsItsWarningThenFightsToTheEnd()
+		{
+			string nick = NewPlayer();
+			var p = Server(nick);
+			foreach (var k in new[] { "010102", "010103", "010104" })
+				p.L("playerLevelDatas").Add(new JsonObject { ["id"] = "l" + k, ["levelKey"] = k, ["dailyAttackCount"] = 0, ["starCount"] = k == "010104" ? 0 : 1, ["updatedAt"] = J.Now });
+			(p.Info["lastLevelDataKey"], p.Of("playerFighters").First()["attack"]) = ("010104", 100000);
+			Reenter();
+			ToChapterOne();
+			Do("click btn_fight", "click btn_continue", "wait 1");
+			Assert.NotNull(Player.Find("campaign_boss_prompt_effect(Clone)"));
+			Do("wait 300", "click btn_confirm");
+			Assert.Equal(TextData.Instance["fight_win_title"], Text("txt_fight_win_title"));
 		}
 
 		[Fact]

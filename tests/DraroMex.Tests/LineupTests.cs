@@ -27,7 +27,7 @@ namespace DraroMex.Tests
 		{
 			string nick = NewPlayer();
 			foreach (var k in new[] { "13001", "13003", "12001", "12002", "12003", "20002", "20009", "30001", "30002", "40001", "50002" }) Srv(nick, "Grant", k, 1);
-			Level(nick, 9);
+			Srv(nick, "AddPlayerExp", 1600L); // level 9
 			Reenter();
 			Do("click btn_lineup", "click lineup_information_unlock_button(Clone)#2");
 			Assert.Null(Player.Find("lineup_fighter_select(Clone)"));
@@ -51,7 +51,8 @@ namespace DraroMex.Tests
 			Do("click " + With("btn_fighter", "Fighter 13003"));
 			Assert.Equal(("Fighter 13003", 1L), (Text("lineup_wing_position_cell(Clone)/txt_fighter_name"), Server(nick)["wingPositionActiveCount"]));
 			Do("toggle toggle_achievement", "click btn_achievement");
-			Assert.Equal(TextData.Instance["name_achievement_0"], Text("lineup_achievement_information(Clone)/txt_achievement"));
+			Assert.Equal((TextData.Instance["name_achievement_0"], TextData.Instance["already_get"], "5", 5L),
+				(Text("lineup_achievement_information(Clone)/txt_achievement"), Text("txt_already_had"), Text("txt_momentum"), Server(nick)["momentum"]));
 
 			// level 9 fields five fighters: a sixth slot stays locked
 			var p = Server(nick);

@@ -98,6 +98,9 @@ namespace DraroMex.Tests
 			Assert.Equal(coins - 10, p["coins"]);
 			Do("click btn_cancel_occupy");
 			Assert.Null(Player.Find("loot_oil_field_occupied(Clone)"));
+			Do("click btn_battle_message");
+			Assert.Equal(TextData.Instance["oil_report3"], Text("txt_progress_title")); // the newest report on top
+			Do("click btn_confirm");
 			Do("click btn_quick_occupy", "click loot_oil_field_button(Clone)", "click btn_confirm", "click loot_oil_field_button(Clone)", "click btn_occupy", "click btn_confirm");
 			Assert.NotNull(Player.Find("loot_oil_field_occupied(Clone)"));
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.Json.Nodes;
 using Britero;
 using UnityEngine;
 using Xunit;
@@ -20,16 +19,16 @@ namespace DraroMex.Tests
 		public void ReadsSystemMailAndTakesTheAwardOfTheWelcomeMail()
 		{
 			string nick = NewPlayer();
-			var news = new JsonObject { ["id"] = "news1", ["type"] = 0, ["state"] = 0, ["message"] = "Server news", ["content"] = "", ["param"] = "", ["sendTime"] = J.Now };
-			Server(nick).L("playerMails").Add(news);
-			Reenter();
+			var news = Server(nick).Of("playerMails").Single(m => J.I(m["type"]) == 0);
 			Do("click btn_email");
-			Assert.Equal("Server news", Text("txt_message"));
+			Assert.Equal(J.S(news["message"]), Text("txt_message"));
 			Do("toggle toggle_get_award", "click btn_get");
 			Assert.NotNull(Player.Find("blackmarket_gift_info(Clone)"));
 			Assert.Equal(2, Items(nick, "210015"));
 			Do("click btn_confirm", "click btn_back");
 			Assert.Equal(1, J.I(news["state"]));
+			Reenter();
+			Assert.False(GameData.Instance.MyPlayerData.mPlayerMails.CanReadSysMail);
 		}
 
 		[Fact]

@@ -9,7 +9,7 @@ namespace DraroMex.Tests
 	// J15 World Boss: the timed raid from ChallengeHomeScene.
 	public class WorldBossTests
 	{
-		// outside the window the home screen counts down to it; inside, the player attacks, sees the boss's HP fall by its damage and
+		// outside the window the home screen counts down to it (with no last raid to rank before the first); inside, the player attacks, sees the boss's HP fall by its damage and
 		// its rank, revives for coins, and a paid revive it cannot pay for is refused (by the client's check, then by the server)
 		[Fact]
 		public void NewPlayerWaitsForTheRaidThenAttacksRanksAndRevivesForCoins()
@@ -20,10 +20,13 @@ namespace DraroMex.Tests
 			(p["level"], p["coins"]) = (5, 25);
 			p.Of("playerFighters").First()["hp"] = 100000; // it outlasts the boss fleet's salvoes, so it always lands hits
 			Reenter();
+			typeof(Servers.Game).GetField("s_boss", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null); // no raid before
 			Servers.Game.WorldBoss(J.Now + 3630000, J.Now + 5400000);
 			Do("click btn_challenge", "click btn_world_boss");
 			Assert.StartsWith("01:00:", Text("txt_world_boss_start_count_down"));
 			Assert.Null(Player.Find("btn_join_world_boss"));
+			Do("click btn_last_world_boss_ranking");
+			Assert.Null(Player.Find("world_boss_ranking(Clone)")); // no last raid to sum up
 
 			Servers.Game.WorldBoss(J.Now - 60000, J.Now + 1800000);
 			Do("click btn_back", "click btn_world_boss");
