@@ -109,9 +109,8 @@ public class ArenaAcceptAwardPan
             return;
         }
         PlayerInfo playerInfo = GameData.Instance.CurrentPlayerData.mPlayerInfo;
-        // The check uses <=, so the player needs strictly more points than point_needed. Holding
-        // exactly the price is refused.
-        if(playerInfo.pvpScore <= pointNeeded)
+        // The check uses <, so holding exactly point_needed is enough to buy the item.
+        if(playerInfo.pvpScore < pointNeeded)
         {
             GameObject prompt = m_scene.InstantiatePrefab(m_scene.RootObject, "UI/Common/prompt");
             prompt.SendMessage("init", TextData.Instance["no_enough_score"]);

@@ -148,7 +148,7 @@ static partial class Game
         var total = J.S(st["totalBuyCount"]).Split(',').Select(int.Parse).ToArray();
         if (J.I(st["maxRank"]) > J.I(row["rank_limit"]) && J.I(row["rank_limit"]) > 0) return 2047;
         if (J.I(row["daily_limit"]) >= 0 && daily[i] >= J.I(row["daily_limit"]) || J.I(row["total_limit"]) >= 0 && total[i] >= J.I(row["total_limit"])) return Bad(c, "limit reached");
-        if (c.p["pvpScore"] <= J.L(row["point_needed"])) return Bad(c, "not enough pvp points");
+        if (c.p["pvpScore"] < J.L(row["point_needed"])) return Bad(c, "not enough pvp points");
         c.p["pvpScore"] -= J.L(row["point_needed"]);
         daily[i]++; total[i]++;
         (st["dailyBuyCount"], st["totalBuyCount"]) = (string.Join(",", daily), string.Join(",", total));
