@@ -120,7 +120,7 @@ public class BattleComputer
 					attackMode = GetAttackModeFromMissile(usedMissile);
 					// Only the fighter's innate missile type arms the evade bonus; the flag is
 					// read and cleared the next time this fighter defends.
-					if (usedMissile.MissileTypeId == attacker.FighterData.InnateMissileType)
+					if (usedMissile.MissileTypeId == attacker.FighterData.InnateMissileType && attacker.DizzyTime <= 0)
 					{
 						int evadeParam = attacker.FighterData.GetAbilityEffectParam(DataMgr.AbilityEffectType.EvadeAfterTakenMissileAttack);
 						if (evadeParam > 0)
@@ -130,7 +130,10 @@ public class BattleComputer
 					}
 					// This is incremented before DoMove, so ComputeDamage sees 1 on the first
 					// missile attack and can apply FirstMissileAttackDamageAdd.
-					attacker.MissileAttackCount++;
+					if (attacker.DizzyTime <= 0)
+					{
+						attacker.MissileAttackCount++;
+					}
 				} else {	// 跳过
 					ApplyBufs(attacker);
 					if (m_campaignResult != null)
@@ -530,7 +533,7 @@ public class BattleComputer
 				move.Damages[i] = ComputeDamage(attacker, defender, missile, ref move.IsCris[i], isBlock, isCountAttack);
 				defender.Hp -= move.Damages[i];
 				attacker.FighterGroup.TotalDamage += move.Damages[i];
-				if (m_isCampaign)
+				if (m_isCampaign && m_campaignResult == null)
 				{
 					m_campaignResult = m_campaignChecker.CheckOnDamage();
 				}
