@@ -194,7 +194,7 @@ public class BattleDataMgr
     public JsonData GetLevelDataById(string levelId)
     {
         // An unknown id fails in the lookup rather than returning null.
-        return LevelData[(int)LevelDataLookup[levelId]];
+        return LevelData[(int)LevelDataLookup[levelId] - 1];
     }
      
     /// <summary>
@@ -204,7 +204,7 @@ public class BattleDataMgr
     /// <returns></returns>
     public JsonData GetChapterDataById(string chapterId)
     {
-        return ChapterData[(int)ChapterDataLookup[chapterId]];
+        return ChapterData[(int)ChapterDataLookup[chapterId] - 1];
     }
 
     public string GetChapterName(string chapterId)
@@ -234,9 +234,9 @@ public class BattleDataMgr
     public int GetLastUnlockedChapterIndex()
     {
         JsonData lastLevelData = GetLevelDataById(GameData.Instance.CurrentPlayerData.mPlayerInfo.lastLevelDataKey);
-        // This looks up ChapterDataLookup with the integer id_chapter, while GetChapterDataById
-        // looks it up with a string id.
-        return (int)ChapterDataLookup[(int)lastLevelData["id_chapter"]];
+        // This looks up ChapterDataLookup with id_chapter as a string key, as GetChapterDataById
+        // does with a string id; the lookup holds the position plus one.
+        return (int)ChapterDataLookup[(string)lastLevelData["id_chapter"]] - 1;
     }
 
     /// <summary>
@@ -245,15 +245,15 @@ public class BattleDataMgr
     /// <returns></returns>
     public JsonData LoadChapterLevels(int chapterIndex)
     {
-        // Collects the rows of ChapterData whose id_chapter equals the id of the row at
+        // Collects the rows of LevelData whose id_chapter equals the id of the row at
         // chapterIndex. An empty result is still a JsonData.
         JsonData chapterLevels = new JsonData();
-        int currentChapterId = (int)ChapterData[chapterIndex]["id"];
-        for (int i = 0; i < ChapterData.Count; i++)
+        string currentChapterId = (string)ChapterData[chapterIndex]["id"];
+        for (int i = 0; i < LevelData.Count; i++)
         {
-            if ((int)ChapterData[i]["id_chapter"] == currentChapterId)
+            if ((string)LevelData[i]["id_chapter"] == currentChapterId)
             {
-                chapterLevels.Add(ChapterData[i]);
+                chapterLevels.Add(LevelData[i]);
             }
         }
         return chapterLevels;
