@@ -14,6 +14,7 @@ public class BlackmarketFighterMultiResultScene : Scene
 	private Button m_btnConfirm;
 	private GameObject m_holderBtnFighter;
 	private List<FighterButton> m_fighterButtonList;
+	private List<GameObject> m_fighterButtonObjectList;
 
 	public BlackmarketFighterMultiResultScene()
 	{
@@ -31,6 +32,7 @@ public class BlackmarketFighterMultiResultScene : Scene
 			SceneManager.Instance.PopScene(false);
 		}, true);
 		m_fighterButtonList = new List<FighterButton> ();
+		m_fighterButtonObjectList = new List<GameObject> ();
 		
 		return RootObject;
 	}
@@ -49,6 +51,7 @@ public class BlackmarketFighterMultiResultScene : Scene
 			if(i < m_fighterButtonList.Count)
 			{
 				fighterButton = m_fighterButtonList[i];
+				m_fighterButtonObjectList[i].SetActive(true);
 			}
 			else
 			{
@@ -82,6 +85,7 @@ public class BlackmarketFighterMultiResultScene : Scene
 				fighterButton = new FighterButton ();
 				fighterButton.Create (btnFighterObject);
 				m_fighterButtonList.Add(fighterButton);
+				m_fighterButtonObjectList.Add(btnFighterObject);
 			}
 			// Each result is a key/value pair: the key is the object id, and the value is a count.
 			string instanceId = (string)draftResultList[i]["key"];
@@ -115,6 +119,9 @@ public class BlackmarketFighterMultiResultScene : Scene
 				fighterButton.ShowAsMaterial();
 				fighterButton.SetMaterialCount(count, -1);
 			}
+		}
+		for (int j = resultCount; j < m_fighterButtonObjectList.Count; j++) {
+			m_fighterButtonObjectList[j].SetActive(false);
 		}
 	}
 	
