@@ -22,6 +22,7 @@ public class BloodWarAttributeUpgradeScene : Scene
     private GameObject m_panMediumUpgrade;
     private GameObject m_panMediumGetAward;
     private List<BloodWarAttributeUpgradeCellPan> m_bloodWarAttributeUpgradeCellPanList;
+    private List<GameObject> m_bloodWarAttributeUpgradeCellObjectList;
     private int m_index;
     private BloodWarAttributeUpgradeCellPan m_currentBloodWarAttributeUpgradeCellPan;
 
@@ -50,6 +51,7 @@ public class BloodWarAttributeUpgradeScene : Scene
         m_holderAttributeUpgradeCell = FindChildObject("holder_attribute_upgrade_cell");
 
         m_bloodWarAttributeUpgradeCellPanList = new List<BloodWarAttributeUpgradeCellPan>();
+        m_bloodWarAttributeUpgradeCellObjectList = new List<GameObject>();
 
         m_panMediumUpgrade = FindChildObject("pan_medium_upgrade");
         m_panMediumGetAward = FindChildObject("pan_medium_get_award");
@@ -96,8 +98,8 @@ public class BloodWarAttributeUpgradeScene : Scene
         for (int index = 0; index < count; index++)
         {
             BloodWarAttributeUpgradeCellPan bloodWarAttributeUpgradeCellPan;
-            // Cells are pooled across Enter calls, so only missing ones are created. Reused cells
-            // keep their first position, and surplus cells are never hidden.
+            // Cells are pooled across Enter calls, so only missing ones are created. Used cells
+            // are repositioned and shown, and surplus cells are hidden.
             if (index < m_bloodWarAttributeUpgradeCellPanList.Count)
             {
                 bloodWarAttributeUpgradeCellPan = m_bloodWarAttributeUpgradeCellPanList[index];
@@ -106,9 +108,12 @@ public class BloodWarAttributeUpgradeScene : Scene
             {
                 bloodWarAttributeUpgradeCellPan = new BloodWarAttributeUpgradeCellPan();
                 GameObject bloodWarAttributeUpgradeCell1 = bloodWarAttributeUpgradeCellPan.Create(this, m_holderAttributeUpgradeCell.transform.parent.gameObject);
-                bloodWarAttributeUpgradeCell1.transform.localPosition = new Vector3(-distance + m_holderAttributeUpgradeCell.transform.localPosition.x + index * cellWidth, m_holderAttributeUpgradeCell.transform.localPosition.y, 0);
                 m_bloodWarAttributeUpgradeCellPanList.Add(bloodWarAttributeUpgradeCellPan);
+                m_bloodWarAttributeUpgradeCellObjectList.Add(bloodWarAttributeUpgradeCell1);
             }
+            GameObject cellObject = m_bloodWarAttributeUpgradeCellObjectList[index];
+            cellObject.transform.localPosition = new Vector3(-distance + m_holderAttributeUpgradeCell.transform.localPosition.x + index * cellWidth, m_holderAttributeUpgradeCell.transform.localPosition.y, 0);
+            cellObject.SetActive(true);
             // The config holds a comma-separated cost per choice slot, so it needs at least as
             // many entries as AttributeChooseList. Fewer entries throw, and a non-numeric entry
             // fails int.Parse.
@@ -131,6 +136,10 @@ public class BloodWarAttributeUpgradeScene : Scene
                 m_currentBloodWarAttributeUpgradeCellPan.SetSelected(true);
             });
             bloodWarAttributeUpgradeCellPan.SetSelected(false);
+        }
+        for (int index = count; index < m_bloodWarAttributeUpgradeCellObjectList.Count; index++)
+        {
+            m_bloodWarAttributeUpgradeCellObjectList[index].SetActive(false);
         }
         // Selection is cleared on every Enter, so returning to this scene never keeps a stale
         // choice.
