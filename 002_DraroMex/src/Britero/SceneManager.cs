@@ -205,7 +205,9 @@ namespace Britero
 			m_histroy.Push(histroy);
 			
 			// Entering a full screen closes every pop-up over the old one.
+			Scene exitingScene = ExitingScene;
 			ClearAllPushedScenes ();
+			ExitingScene = exitingScene;
 			
 			nextScene.AfterEnter ();
 		}
