@@ -223,9 +223,9 @@ public class DataMgr {
 			item["_vip_buy_num_total_limits"] = GameUtils.GetArrayJsonData<int>(item["vip_buy_num_total_limit"]);
 			// Stays 0 when no VIP level allows any total purchase.
 			item["_vip_min_can_buy"] = 0;
-			// Scans from the highest VIP level down and stops at the first positive limit, so this
-			// keeps the highest such index, not the lowest.
-			for(int j = item["_vip_buy_num_total_limits"].Count - 1; j >= 0; j--)
+			// Scans from the lowest VIP level up and stops at the first positive limit, so this
+			// keeps the lowest such index.
+			for(int j = 0; j < item["_vip_buy_num_total_limits"].Count; j++)
 			{
 				if ((int)(item["_vip_buy_num_total_limits"][j]) > 0)
 				{
@@ -490,10 +490,10 @@ public class DataMgr {
 	
 	/// <summary>
 	/// Leaves the current level index as the first computed one; spends expAdd on whole level-ups
-	/// from curLevel and returns the level reached plus the leftover exp. The loop stops at max -
-	/// 1, so the last two rows of ResearchLevelExpData are never reached this way. Example: rows
-	/// 0,100,250,450, curLevel 0, expAdd 300: step 100 leaves 200, then the loop ends at i = 2,
-	/// giving idxCanArrive 2? No: max is 3, so only i = 0 and 1 run; 100 then 150 are spent, giving
+	/// from curLevel and returns the level reached plus the leftover exp. The loop runs up to max,
+	/// so the last row of ResearchLevelExpData can be reached. Example: rows
+	/// 0,100,250,450, curLevel 0, expAdd 300: step 100 leaves 200, then step 150 leaves 50,
+	/// which is short of the 200 needed at i = 2, giving
 	/// idxCanArrive 2 and expAdd 50.
 	/// </summary>
 	public JsonData GetResearchLevelCanArrive(int curLevel, int expAdd)								// { idxCanArrive, expAdd }
@@ -503,7 +503,7 @@ public class DataMgr {
 		int maxCanArrive = begin;
 		
 		int i;
-		for(i = begin; i < max - 1; i++)
+		for(i = begin; i < max; i++)
 		{
 			int levelupExp = (int)(ResearchLevelExpData[i + 1]["exp"]) - (int)(ResearchLevelExpData[i]["exp"]);
 			
