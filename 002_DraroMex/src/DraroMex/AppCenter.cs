@@ -240,6 +240,7 @@ namespace DraroMex
         public void ClearSavedUserTicket()
         {
             m_loginedInfo["userTicket"] = string.Empty;
+            SaveLoginedInfo();
         }
 
         public bool GetAdsEnable(string key)
