@@ -21,7 +21,7 @@ namespace DraroMex
             this.Bucks = (int)data["bucks"];
             this.Price = (string)data["price"];
             this.PriceTitle = (string)data["priceTitle"];
-            this.StatPrice = (float)data["statPrice"];
+            this.StatPrice = data["statPrice"].IsDouble ? (float)(double)data["statPrice"] : (float)data["statPrice"];
         }
 
         public string ToString()
