@@ -293,7 +293,7 @@ public class FighterAutoRefiting : Britero.Scene
                 DelayCallFunc(1.5f, () => {
                     // Checked after the pause, so the final result stays visible before the
                     // summary box appears.
-                    if( m_refitDoTime == m_refitTime )
+                    if( !m_isStopPressed && m_refitDoTime == m_refitTime )
                     {
                         EndAutoRefit();
                     }
