@@ -143,8 +143,8 @@ public class FighterFuse : Scene {
         }
 
         // A crystal the player already picked survives re-entry; auto-selection runs only while
-        // none is set.
-        if (m_fuseSparItem == null) {
+        // none is set or the one set has run out.
+        if (m_fuseSparItem == null || m_fuseSparItem.Count <= 0) {
             AutoChooseFuseType();
         }
 
@@ -370,6 +370,9 @@ public class FighterFuse : Scene {
             GameData.Instance.CurrentPlayerData.UpdateAll(data);
 
             m_fusedFighter = null;
+            if (m_fuseSparItem.Count <= 0) {
+                AutoChooseFuseType();
+            }
             RefreshData();
 
             Dictionary<string, object> userData = new Dictionary<string, object>();
