@@ -104,9 +104,18 @@ public class HttpManager
         else
         {
             GameUtils.Log(www.text);
-            // A body that is not valid JSON makes ToObject throw, so neither ProcessCommonError
-            // nor the handler runs in that case.
-            JsonData json = JsonMapper.ToObject(www.text);
+            // A body that is not valid JSON is reported as -1, the same as a transport error.
+            JsonData json;
+            try
+            {
+                json = JsonMapper.ToObject(www.text);
+            }
+            catch (JsonException)
+            {
+                ProcessCommonError(-1);
+                handler(-1, null);
+                return;
+            }
 
             // Stays -1 when the server omits "error", which the caller treats as a failure and
             // ProcessCommonError treats as a network error.
