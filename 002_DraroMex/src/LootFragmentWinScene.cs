@@ -285,6 +285,8 @@ public class LootFragmentWinScene : Scene
 		}
 
 		// Exp bar, replay and loot again never show for multiple raids.
+		m_panEffFighterWin.SetActive(true);
+		m_panEffFighterLose.SetActive(false);
 		m_imgExp.gameObject.SetActive(false);
 		m_btnReplay.gameObject.SetActive(false);
 		m_btnLootAgain.gameObject.SetActive(false);
