@@ -324,11 +324,13 @@ public class LootOilFieldHomePageScene : Britero.Scene
         List<OilFieldInfo> m_myOilFieldInfoList = GameData.Instance.CurrentPlayerData.mOilFieldInfos.MyOilFieldInfoList;
         
         int occupyCnt = 0;
+        List<OilFieldInfo> activeOilFieldInfoList = new List<OilFieldInfo>();
         for (int index = 0; index < m_myOilFieldInfoList.Count; index++)
         {
             if (m_myOilFieldInfoList[index].EndTime > Watch.Instance.Now)
             {
                 occupyCnt++;
+                activeOilFieldInfoList.Add(m_myOilFieldInfoList[index]);
             }
         }
 
@@ -376,9 +378,9 @@ public class LootOilFieldHomePageScene : Britero.Scene
                 m_lootOilFieldOccupiedPanList.Add(pan);
             }
             int index = occupyIndex;
-            pan.RefreshData(m_myOilFieldInfoList[occupyIndex], delegate {
+            pan.RefreshData(activeOilFieldInfoList[occupyIndex], delegate {
                 Dictionary<String, object> data = new Dictionary<string, object>();
-                data["oilFieldData"] = BattleDataMgr.Instance.OilFieldData[m_myOilFieldInfoList[index].Id];
+                data["oilFieldData"] = BattleDataMgr.Instance.OilFieldData[activeOilFieldInfoList[index].Id];
                 SceneManager.Instance.PushScene("LootOilFieldInformationScene", null, data);
             }, delegate {
                 RefreshOilField();
