@@ -23,9 +23,8 @@ public class LootOilFieldOilInformationUpdate : MonoBehaviour {
 	}
 	
 	void Update () {
-		// TimeSpan.Seconds is only the seconds part, so this fires during any second whose seconds
-		// field is zero, including whole minutes after the target.
-		if (m_lootOilFieldOilInformationScene != null && m_nextUpdateIndex != -1 && (Watch.Instance.Now - m_nextUpdateTime).Seconds == 0) {
+		// Fires once the next update time has been reached.
+		if (m_lootOilFieldOilInformationScene != null && m_nextUpdateIndex != -1 && Watch.Instance.Now >= m_nextUpdateTime) {
 			m_lootOilFieldOilInformationScene.RefreshData(m_oilHistoryPriceList, m_nextUpdateIndex);
 			UpdateNextUpdateTime();
 			// No future price remains in the list, so a new history is fetched and passed back
