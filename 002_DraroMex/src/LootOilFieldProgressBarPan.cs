@@ -46,9 +46,8 @@ public class LootOilFieldProgressBarPan
         string oilFieldName = TextData.Instance["oil_filed_name_no_num" + (int)oilFieldData["type"]];
 
         m_txtProgressTitle.text = string.Format(TextData.Instance["oil_report" + reportType]);
-        // Days above 1 show in days, so exactly one day falls to the hour format; e.g. 1 day 3
-        // hours shows 3 hours.
-        if (remainingTime.Days > 1)
+        // One day or more shows in days; less than a day shows in hours.
+        if (remainingTime.Days >= 1)
         {
             m_txtProgressTime.text = string.Format(TextData.Instance["progress_time_day"], remainingTime.Days);
         }
