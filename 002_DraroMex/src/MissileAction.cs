@@ -21,7 +21,7 @@ public class MissileAction : AttackAction
     public MissileAction(BattleMissileData missile, int[] targetLocations)
     {
         AttackMissile = missile;
-		// m_crEnterAnim stays null until the fly-out schedules the cutscene; Stop relies on this
+		// m_crEnterAnim stays null until Play schedules the fly-out; Stop relies on this
 		// to know what to cancel.
 		m_crEnterAnim = null;
         ForceUseActionPrefabName = null;
@@ -99,7 +99,7 @@ public class MissileAction : AttackAction
         }
 
 		BattleScene scene = BattleManager.Instance.mBattleScene;
-		scene.DelayCallFunc(time, () => {
+		m_crEnterAnim = scene.DelayCallFunc(time, () => {
             ShowAttackerFlyOut();
         });
     }
@@ -307,8 +307,10 @@ public class MissileAction : AttackAction
 
 		// Returns the borrowed mesh to its slot before the cutscene object is destroyed; doing it
 		// later would destroy the mesh too.
-		m_attackerFighter.transform.SetParent(m_attacker.FighterPlayer.FighterSlot.transform, false);
-        BattleManager.Instance.ResetFighterLayer(m_attacker);
+		if (m_attackerFighter != null) {
+			m_attackerFighter.transform.SetParent(m_attacker.FighterPlayer.FighterSlot.transform, false);
+			BattleManager.Instance.ResetFighterLayer(m_attacker);
+		}
 
         if (m_defenderFighter != null) {
             m_defenderFighter.transform.SetParent(m_defenders[0].FighterPlayer.FighterSlot.transform, false);
