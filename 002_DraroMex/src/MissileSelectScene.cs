@@ -209,7 +209,7 @@ public class MissileSelectScene : Scene
                     m_selectedMissileList.Remove(missile);
                     missilecellPan.ChangeSelectState(false, missile);
                 }
-                else
+                else if (m_selectedMissileList.Count < MissileUpgradeScene.MAX_EXPEND_MISSILE_NUMBER)
                 {
                     m_selectedMissileList.Add(missile);
                     missilecellPan.ChangeSelectState(true, missile);

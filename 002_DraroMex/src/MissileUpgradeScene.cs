@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// list lives across trips to MissileSelectScene, which receives the same list instance.
 /// </summary>
 public class MissileUpgradeScene : Britero.Scene {
-	private const int MAX_EXPEND_MISSILE_NUMBER = 5;
+	public const int MAX_EXPEND_MISSILE_NUMBER = 5;
 
 	private GameObject m_panExpend;
 	private Text m_txtExpendCash;
