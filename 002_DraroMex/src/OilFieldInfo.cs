@@ -40,10 +40,9 @@ public class OilFieldInfo
         if (((IDictionary)data).Contains("buyTimes"))
         {
             BuyTimes = (int)data["buyTimes"];
-            // Adds to the current EndTime, so this step must run after the startTime step, which
-            // resets EndTime first; a payload with buyTimes but no startTime stacks onto the
-            // previous end.
-            EndTime = EndTime.AddHours(8 * BuyTimes);
+            // Recomputed from StartTime (base 8 hours plus 8 per buy), so a payload with
+            // buyTimes but no startTime does not stack onto the previous end.
+            EndTime = StartTime.AddHours(8 + 8 * BuyTimes);
         }
         if (((IDictionary)data).Contains("nickName"))
         {
