@@ -18,6 +18,10 @@ public class PlayerAchievements
 	{
 		LevelList.Clear();
 		// An empty string yields one empty element, and int.Parse throws on it.
+		if (levelList.Length == 0)
+		{
+			return;
+		}
 		string[] listString = levelList.Split(',');
         for (int i = 0; i < listString.Length; i++)
 		{
