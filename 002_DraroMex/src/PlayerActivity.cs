@@ -243,6 +243,7 @@ public class PlayerActivity
             for (int i = 0, icount = levelUpBonusDataList.Count; i < icount; i++)
 			{
                 ActLevelUpBonusData levelData = levelUpBonusDataList[i];
+				levelData.IsFirstCanGet = false;
 				if (levelData.needLevel > levelUpAwardStatus && levelData.needLevel < lastNeedLevel)
 				{
 					m_firstLevelUpBonusCanGet = levelData;
@@ -251,7 +252,7 @@ public class PlayerActivity
 			}
 			if (m_firstLevelUpBonusCanGet != null)
 			{
-                // Flags on tiers found earlier are not cleared here.
+                // Flags on other tiers were cleared in the loop above.
                 m_firstLevelUpBonusCanGet.IsFirstCanGet = true;
 			}
 		}
