@@ -83,14 +83,15 @@ public class ResearchButtonPan {
 			long researchExp = updateData[0];
 			int researchLevel = (int)updateData[1];
 			// Progress is measured inside the current level, e.g. table exp 100 and 250, total 160
-			// gives 60/150; this reads row researchLevel + 1, so that row must exist.
+			// gives 60/150; at the last row the bar is shown full.
 			long researchCurrentLevelExp = (long)researchLevelExpTable[researchLevel]["exp"];
-			long researchNextLevelExp = (long)researchLevelExpTable[researchLevel + 1]["exp"];
+			long researchNextLevelExp = researchLevel + 1 < researchLevelExpTable.Count
+				? (long)researchLevelExpTable[researchLevel + 1]["exp"] : researchExp;
 			long researchExpCur = researchExp - researchCurrentLevelExp;
 			long researchExpAdd = researchNextLevelExp - researchCurrentLevelExp;
 
 			m_txtLevel.text = researchLevel.ToString();
-			m_sliderExp.value = researchExpCur / (float)researchExpAdd;
+			m_sliderExp.value = researchExpAdd > 0 ? researchExpCur / (float)researchExpAdd : 1f;
 			m_txtExp.text = researchExpCur + "/" + researchExpAdd;
 
 			m_txtAttribute.text = research.GetName();
