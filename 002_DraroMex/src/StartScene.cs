@@ -135,7 +135,7 @@ public class StartScene : Scene
     {
         // On failure the button returns to its finished state so another tap enters straight away.
         m_isEnterBtnClicked = false;
-        m_isEnterAnimEnd = false;
+        m_isEnterAnimEnd = true;
         m_btnEnterAnimator.SetTrigger("anim_end");
     }
 
