@@ -134,6 +134,11 @@ public class TopInfoBar : Scene
             }
         }
         
+        if (watch.TimeStamp > pinfo.pveEnergyFullTime && pinfo.pveEnergy < pinfo.maxPveEnergy)
+        {
+            pinfo.pveEnergy = pinfo.maxPveEnergy;
+            RefreshData();
+        }
         m_txtTime1Thew.text = watch.GetFormattedTime(time1);
         m_txtTimeAllThew.text = watch.GetFormattedTime(timeAll);
     }
@@ -161,6 +166,12 @@ public class TopInfoBar : Scene
                 pinfo.pvpEnergy = curEnergy + 1;
                 RefreshData();
             }
+        }
+
+        if (watch.TimeStamp > pinfo.pvpEnergyFullTime && pinfo.pvpEnergy < pinfo.maxPvpEnergy)
+        {
+            pinfo.pvpEnergy = pinfo.maxPvpEnergy;
+            RefreshData();
         }
 
         m_txtTime1Energy.text = watch.GetFormattedTime(time1);
