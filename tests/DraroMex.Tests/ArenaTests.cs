@@ -8,7 +8,7 @@ using static DraroMex.Tests.Harness;
 
 namespace DraroMex.Tests
 {
-	// J12 arena duels and J13 its exchange shop: HomeScene -> ChallengeHomeScene -> UIUtils.EnterArena -> ArenaBaseScene.
+	// Arena duels and the arena's exchange shop: HomeScene -> ChallengeHomeScene -> UIUtils.EnterArena -> ArenaBaseScene.
 	public class ArenaTests : System.IDisposable
 	{
 		// Each test starts on a ladder of NPCs alone and no defender locked, whatever other tests' players (strong or locked) did before.

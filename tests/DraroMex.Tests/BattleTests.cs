@@ -7,7 +7,7 @@ using static DraroMex.Tests.Harness;
 
 namespace DraroMex.Tests
 {
-	// J07 (the scripted first battle), J40: the battle screen against the stand-in's judge, and the battle rules through
+	// The scripted first battle and battle simulation and playback: the battle screen against the stand-in's judge, and the battle rules through
 	// BattleComputer with fixed seeds (GameUtils' generator: seed 2 rolls 74, 38, 87...; a gun shot is evaded on a roll of
 	// 80 or more, a crit below 5, blocked below 5, as every fighter type has hit 90/evade 10, cri 10/anticri 5, block 10/antiblock 5).
 	public class BattleTests

@@ -6,7 +6,7 @@ using static DraroMex.Tests.Harness;
 
 namespace DraroMex.Tests
 {
-	// J14 Blood War: the gauntlet from ChallengeHomeScene, its upgrades, rewards and ranking.
+	// Blood War: the gauntlet from ChallengeHomeScene, its upgrades, rewards and ranking.
 	public class BloodWarTests
 	{
 		[Fact]

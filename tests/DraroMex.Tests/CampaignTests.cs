@@ -9,7 +9,7 @@ using J = Servers.J;
 
 namespace DraroMex.Tests
 {
-	// J10 (the PvE campaign), J11 (PvE ranking), J35 (the unlock notice) through the real screens against the stand-in server.
+	// The PvE campaign, its ranking and the unlock notice through the real screens against the stand-in server.
 	public class CampaignTests
 	{
 		static string ToChapterOne() => Do("click btn_campaign", "click btn_chapter");

@@ -6,7 +6,7 @@ using static DraroMex.Tests.Harness;
 
 namespace DraroMex.Tests
 {
-	// J01: the shipped tables and text as Game.Start loads them, and what the loaders derive from them.
+	// The shipped tables and text as Game.Start loads them, and what the loaders derive from them.
 	public class DataTests
 	{
 		[Fact]

@@ -12,7 +12,7 @@ using static DraroMex.Tests.Harness;
 
 namespace DraroMex.Tests
 {
-	// J41, J42, J44, J45, J46, J47: the jobs that are not screens (SDK wrapper, analytics, image effects, UI2Code, local push, audio and engine helpers).
+	// The jobs that are not screens (SDK wrapper, analytics, image effects, UI2Code, local push, audio and engine helpers).
 	public class EngineJobsTests
 	{
 		const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance;

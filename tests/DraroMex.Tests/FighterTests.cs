@@ -9,7 +9,7 @@ using J = Servers.J;
 
 namespace DraroMex.Tests
 {
-	// J18-J22: fighters (browse, view, combine, advance, refit, fuse) and the Fighter/FighterInfo rules the screens show.
+	// Fighters (browse, view, combine, advance, refit, fuse) and the Fighter/FighterInfo rules the screens show.
 	public class FighterTests
 	{
 		static JsonObject F(string nick, string key) => Server(nick).Of("playerFighters").FirstOrDefault(f => J.S(f["fighterKey"]) == key);

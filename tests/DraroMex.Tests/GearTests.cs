@@ -6,7 +6,7 @@ using static DraroMex.Tests.Harness;
 
 namespace DraroMex.Tests
 {
-	// J23 missiles, J24 equipment, J26 research: each job from the home screen, then the level and cost rules the screens compute.
+	// Missiles, equipment and research: each job from the home screen, then the level and cost rules the screens compute.
 	public class GearTests
 	{
 		static string Text(GameObject root, string name) => Britero.Scene.FindChildObject(root, name).GetComponent<UnityEngine.UI.Text>().text;

@@ -7,7 +7,7 @@ using static DraroMex.Tests.Harness;
 
 namespace DraroMex.Tests
 {
-	// J25 the lineup: slots, gear, swaps, wing positions, achievements, another player's lineup; and the partnership and achievement rules it shows.
+	// The lineup: slots, gear, swaps, wing positions, achievements, another player's lineup; and the partnership and achievement rules it shows.
 	public class LineupTests
 	{
 		// "NAME#n": the first active NAME whose cell (its parent) shows that text

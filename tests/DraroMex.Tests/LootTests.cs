@@ -7,7 +7,7 @@ using static DraroMex.Tests.Harness;
 
 namespace DraroMex.Tests
 {
-	// J16 loot fragments and J17 oil fields: HomeScene -> ChallengeHomeScene -> UIUtils.EnterLootFragment / EnterLootOilField.
+	// Loot fragments and oil fields: HomeScene -> ChallengeHomeScene -> UIUtils.EnterLootFragment / EnterLootOilField.
 	public class LootTests : IDisposable
 	{
 		static string T(string key, params object[] a) => string.Format(TextData.Instance[key], a);

@@ -8,7 +8,7 @@ using J = Servers.J;
 
 namespace DraroMex.Tests
 {
-	// J32-J34, J36-J39: mail, activities, daily missions, gallery, settings, announcements, gift codes.
+	// Mail, activities, daily missions, gallery, settings, announcements, gift codes.
 	public class RewardsTests
 	{
 		static int Items(string nick, string key) => Server(nick).Of("playerItems").Where(o => J.S(o["itemKey"]) == key).Sum(o => J.I(o["count"]));

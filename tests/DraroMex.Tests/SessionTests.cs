@@ -8,7 +8,7 @@ using static DraroMex.Tests.Harness;
 
 namespace DraroMex.Tests
 {
-	// J02, J03, J04, J05, J08: update prompts, accounts, channel login, server list, resume, errors, logout, exit; and the restart of issue 4.
+	// Update prompts, accounts, channel login, server list, resume, errors, logout, exit; and a restart of the program.
 	public class SessionTests
 	{
 		// The start again from the splash, as Game.Start ends (the AppCenter reloads its saved file).
@@ -70,7 +70,7 @@ namespace DraroMex.Tests
 			Do("click btn_confirm");
 		}
 
-		// Issue 4: the player program quit and started again; the same user enters with the saved ticket and sees what the server holds.
+		// The player program quit and started again; the same user enters with the saved ticket and sees what the server holds.
 		[Fact]
 		public void RestartedPlayerEntersWithSavedTicketToWhatTheServerHolds()
 		{

@@ -5,7 +5,7 @@ using static DraroMex.Tests.Harness;
 
 namespace DraroMex.Tests
 {
-	// J27 fighter draft, J28 store items, J29 recharge and VIP, J30 bag, J31 rename: each from the home screen.
+	// Fighter draft, store items, recharge and VIP, bag, rename: each from the home screen.
 	public class ShopTests
 	{
 		// grants on the stand-in server as a drop would, then re-enters so the client loads them

@@ -4,7 +4,7 @@ using static DraroMex.Tests.Harness;
 
 namespace DraroMex.Tests
 {
-	// J01, J03, J06, J07 (to createPlayer), J09: from Game.Start to the home screen.
+	// From Game.Start to the home screen.
 	public class StartTests
 	{
 		[Fact]

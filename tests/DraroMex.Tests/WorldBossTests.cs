@@ -6,7 +6,7 @@ using static DraroMex.Tests.Harness;
 
 namespace DraroMex.Tests
 {
-	// J15 World Boss: the timed raid from ChallengeHomeScene.
+	// World Boss: the timed raid from ChallengeHomeScene.
 	public class WorldBossTests
 	{
 		// outside the window the home screen counts down to it (with no last raid to rank before the first); inside, the player attacks, sees the boss's HP fall by its damage and
