@@ -61,17 +61,18 @@ namespace DraroMex.Tests
 			Assert.NotNull(Player.Find("blackmarket_base(Clone)"));
 		}
 
+		// Exactly the first item's point_needed (100) buys it; the second (200) is refused.
 		[Fact]
 		public void J13_ShopBuysWithScoreAndRefusesTooLittle()
 		{
 			string nick = NewPlayer();
-			Server(nick)["pvpScore"] = 150;
+			Server(nick)["pvpScore"] = 100;
 			var p = ToArena(nick);
 			Do("toggle toggle_exchange", "click blackmarket_gift_cell(Clone)#2", "click btn_exchange");
 			Assert.Equal(TextData.Instance["no_enough_score"], Text("txt_information"));
 			Do("wait 3", "click blackmarket_gift_cell(Clone)", "click btn_exchange");
 			Assert.Equal(TextData.Instance["exchange_success"], Text("txt_information"));
-			Assert.Equal("50", Text("txt_current_score"));
+			Assert.Equal("0", Text("txt_current_score"));
 			Assert.Equal(2, p.Of("playerItems").Where(i => Servers.J.S(i["itemKey"]) == "210017").Sum(i => Servers.J.I(i["count"])));
 		}
 

@@ -122,6 +122,17 @@ namespace DraroMex.Tests
 		}
 
 		[Fact]
+		public void TheLastEnergyPointShowsOnceTheFullTimeHasPassedWithoutAServerCall()
+		{
+			string nick = NewPlayer();
+			(Server(nick)["pveEnergy"], Server(nick)["pveEnergyFullTime"]) = (59, J.Now + 120000);
+			Reenter();
+			Assert.Equal("59 / 60", Text("txt_thew"));
+			Do("wait 150");
+			Assert.Equal("60 / 60", Text("txt_thew"));
+		}
+
+		[Fact]
 		public void TheDailyCapResetsForCoinsWithVipButNotOnPlainLevels()
 		{
 			string nick = NewPlayer();

@@ -93,23 +93,28 @@ namespace DraroMex.Tests
 		public void J22_FusesAFighterIntoAnotherOrOffersTheBlackMarketWithoutACrystal()
 		{
 			string nick = NewPlayer();
-			Srv(nick, "Grant", "14001", 1);
-			Srv(nick, "AddFighterExp", F(nick, "14001"), 500L);
+			Srv(nick, "Grant", "14001", 2);
+			foreach (var f in Server(nick).Of("playerFighters").Where(f => J.S(f["fighterKey"]) == "14001").ToList()) Srv(nick, "AddFighterExp", f, 500L);
 			Reenter();
 			Do("click btn_fighter", "click btn_fighter", "click btn_fuse", "click btn_fuse");
 			Assert.Equal(TextData.Instance["fuse_spar_if_buy"], Text("txt_content"));
 			Do("click btn_confirm", "wait 1");
 			Assert.True(Player.Find("blackmarket_base(Clone)/toggle_item").GetComponent<Toggle>().isOn);
-			Srv(nick, "Grant", "210014", 2);
+			Srv(nick, "Grant", "210013", 1);
+			Srv(nick, "Grant", "210014", 1);
 			Reenter();
 			Do("click btn_fighter", "click btn_fighter", "click btn_fuse", "click btn_fuse_spar", "click btn_spar_common", "click btn_confirm");
-			Assert.Equal(("Fuse crystal", "1/2"), (Text("txt_fuse_spar"), Text("txt_fuse_spar_num")));
+			Assert.Equal(("Fuse crystal", "1/1"), (Text("txt_fuse_spar"), Text("txt_fuse_spar_num")));
 			Do("click btn_choose_fused_fighter", "click btn_fighter");
 			Assert.Equal(("<size=\"12\">Lv .</size>3", "816"), (Text("txt_level_new"), Text("txt_hp_new")));
 			Do("click btn_fuse", "wait 1", "click btn_confirm");
 			Assert.Equal(("<size=\"12\">Lv .</size>3", "816"), (Text("pan_fighter_info/txt_level"), Text("pan_fighter_info/txt_hp")));
+			Assert.Equal(45, Count(nick, "playerFighterMaterials", "fighterMaterialKey", "114001"));
+			// the spent crystal gives way to the other one still owned, and the next fuse goes through
+			Assert.Equal(("Super fuse crystal", "1/1"), (Text("txt_fuse_spar"), Text("txt_fuse_spar_num")));
+			Do("click btn_choose_fused_fighter", "click btn_fighter", "click btn_fuse", "wait 1", "click btn_confirm");
 			Assert.Null(F(nick, "14001"));
-			Assert.Equal((45, 1), (Count(nick, "playerFighterMaterials", "fighterMaterialKey", "114001"), Count(nick, "playerItems", "itemKey", "210014")));
+			Assert.Equal((105, 0, 0), (Count(nick, "playerFighterMaterials", "fighterMaterialKey", "114001"), Count(nick, "playerItems", "itemKey", "210013"), Count(nick, "playerItems", "itemKey", "210014")));
 		}
 
 		[Theory]

@@ -33,6 +33,18 @@ namespace DraroMex.Tests
 			Assert.Single(Server(nick).L("playerMissiles"), m => Servers.J.I(m["isInnateMissile"]) == 0);
 		}
 
+		// the upgrade has five slots, so the picker takes no sixth missile
+		[Fact]
+		public void MissilePickerTakesAtMostFive()
+		{
+			string nick = NewPlayer();
+			Srv(nick, "Grant", "20001", 7);
+			Reenter();
+			Do("click btn_missile", "click btn_missile", "click btn_upgrade", "click missile_cell_empty(Clone)/btn_missile");
+			Do(Enumerable.Range(1, 6).Select(i => "click Content/missile_cell(Clone)/btn_missile#" + i).Append("click btn_confirm").ToArray());
+			Assert.Equal("5", Harness.Text("txt_expend_missile_num"));
+		}
+
 		[Fact]
 		public void EquipmentEnhancedOnceRefusedAutoReforgedAndTwoMelted()
 		{
@@ -69,6 +81,12 @@ namespace DraroMex.Tests
 			Do("click btn_confirm");
 			Assert.Null(Player.Find("research_fighter_button(Clone)"));
 			Assert.Equal((1, 100), (Servers.J.I(Server(nick).L("playerResearchs")[0]["level"]), Servers.J.I(Server(nick).L("playerResearchs")[0]["exp"])));
+			// the last row of the exp table (level 20), reachable above player level 20
+			Server(nick)["level"] = 25;
+			(Server(nick).L("playerResearchs")[0]["level"], Server(nick).L("playerResearchs")[0]["exp"]) = (20, 11500);
+			Reenter();
+			Do("click btn_research");
+			Assert.Equal("20", Harness.Text("txt_level"));
 		}
 
 		// a level 1 missile holds row 0's exp; the preview spends rows of its rating's column from there

@@ -14,7 +14,8 @@ namespace DraroMex.Tests
 
 		// the server clock at 12:00 (players can be looted from 10:00 on), NPCs always dropping their fragment, every oil field free
 		readonly JsonNode m_rate;
-		public LootTests() { Start(); ((dynamic)typeof(Servers.Game).GetField("Oil", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear(); Servers.J.Shift = (long)(DateTime.Today.AddHours(12) - DateTime.Now).TotalMilliseconds; m_rate = Servers.T.Srv["config"]["loot_npc_rate"].DeepClone(); Servers.T.Srv["config"]["loot_npc_rate"] = 100; }
+		static dynamic Oil => typeof(Servers.Game).GetField("Oil", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		public LootTests() { Start(); Oil.Clear(); Servers.J.Shift = (long)(DateTime.Today.AddHours(12) - DateTime.Now).TotalMilliseconds; m_rate = Servers.T.Srv["config"]["loot_npc_rate"].DeepClone(); Servers.T.Srv["config"]["loot_npc_rate"] = 100; }
 		public void Dispose() { Servers.J.Shift = 0; Servers.T.Srv["config"]["loot_npc_rate"] = m_rate; }
 
 		// a level 6 player, with a strong fighter when asked, re-entered
@@ -104,11 +105,28 @@ namespace DraroMex.Tests
 			Do("click btn_quick_occupy", "click loot_oil_field_button(Clone)", "click btn_confirm", "click loot_oil_field_button(Clone)", "click btn_occupy", "click btn_confirm");
 			Assert.NotNull(Player.Find("loot_oil_field_occupied(Clone)"));
 
-			Do("click btn_sell");
-			long cash = p["cash"] + 10 * int.Parse(Text("txt_price"));
+			Do("click btn_sell", "click btn_cancel", "click btn_sell"); // the price refresh runs from the second open on
+			string price = Text("txt_price");
+			Do("wait 61");
+			Assert.Equal(price, Text("txt_price")); // the next price is due at 13:00
+			long cash = p["cash"] + 10 * int.Parse(price);
 			Do("click btn_sell");
 			Assert.Equal(cash, p["cash"]);
 			Assert.Equal("0", Text("txt_oil_value"));
+		}
+
+		[Fact]
+		public void HeldSlotShowsTheLiveFieldAfterTheFirstEnds()
+		{
+			string nick = NewPlayer();
+			foreach (var (id, start) in new[] { ("691001", Servers.J.Now - 8 * 3600000L + 30000), ("692001", Servers.J.Now) })
+				Oil[id] = new JsonObject { ["id"] = id, ["playerId"] = Server(nick).Id, ["startTime"] = start, ["buyTimes"] = 0, ["nickName"] = nick, ["level"] = 6 };
+			Up(nick, false);
+			Do("click btn_challenge", "click btn_loot_oil_field", "wait 40");
+			Assert.NotNull(Player.Find("loot_oil_field_occupied(Clone)"));
+			Assert.Null(Player.Find("loot_oil_field_occupied(Clone)#2"));
+			Do("click loot_oil_field_occupied(Clone)/loot_oil_field_button(Clone)");
+			Assert.NotNull(Player.Find("btn_extend_occupy"));
 		}
 
 		// a game action sent as the client sends it; 0 or the error code

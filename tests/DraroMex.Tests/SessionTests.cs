@@ -131,7 +131,7 @@ namespace DraroMex.Tests
 		[Fact]
 		public void ServerDownUnknownActionAndKickShowTheirBoxAndGoBackToStart()
 		{
-			NewPlayer();
+			string nick = NewPlayer();
 			Servers.Program.Stop();
 			try { Do("pause 1"); }
 			finally { Servers.Program.Start(new[] { Port.ToString() }); }
@@ -156,6 +156,17 @@ namespace DraroMex.Tests
 			Assert.Equal("登录已失效，请重新登录", Text("txt_content"));
 			Do("click btn_confirm");
 			Assert.NotNull(Player.Find("btn_enter"));
+
+			// with the tutorial done a failed entry only shows the box on the start screen; a later tap enters
+			Server(nick)["clientFlag"] = 1;
+			Reenter();
+			ToStart();
+			Servers.Program.Stop();
+			try { Do("click btn_enter"); }
+			finally { Servers.Program.Start(new[] { Port.ToString() }); }
+			Assert.Equal(TextData.Instance["common_network_error"], Text("txt_content"));
+			Do("click btn_confirm", "click btn_enter");
+			Assert.True(Player.Find("HomePage(Clone)") != null, Screen());
 		}
 
 		[Fact]
