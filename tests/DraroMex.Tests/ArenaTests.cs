@@ -35,7 +35,7 @@ namespace DraroMex.Tests
 		static int Rank => int.Parse(Text("txt_current_ranking"));
 
 		[Fact]
-		public void J12_UnlockChallengeScoreAndEnergyPrompt()
+		public void UnlockChallengeScoreAndEnergyPrompt()
 		{
 			string nick = NewPlayer();
 			Do("click btn_challenge", "click btn_arena");
@@ -63,7 +63,7 @@ namespace DraroMex.Tests
 
 		// Exactly the first item's point_needed (100) buys it; the second (200) is refused.
 		[Fact]
-		public void J13_ShopBuysWithScoreAndRefusesTooLittle()
+		public void ShopBuysWithScoreAndRefusesTooLittle()
 		{
 			string nick = NewPlayer();
 			Server(nick)["pvpScore"] = 100;

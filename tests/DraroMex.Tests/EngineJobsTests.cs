@@ -27,7 +27,7 @@ namespace DraroMex.Tests
 
 		// The wrapper calls the channel tests do not take (SessionTests, ShopTests): before init nothing reaches the Android side.
 		[Fact]
-		public void J41_SdkWrapperIsSilentBeforeInitThenHandsEachCallToTheAndroidSide()
+		public void SdkWrapperIsSilentBeforeInitThenHandsEachCallToTheAndroidSide()
 		{
 			Start();
 			var field = typeof(SuperSDKUnity3D).GetField("androidJavaObject", Any);
@@ -76,7 +76,7 @@ namespace DraroMex.Tests
 		}
 
 		[Fact]
-		public void J42_CampaignFightRecordsItsAnalyticsEvents()
+		public void CampaignFightRecordsItsAnalyticsEvents()
 		{
 			NewPlayer();
 			TalkingDataGA.Events.Clear();
@@ -98,7 +98,7 @@ namespace DraroMex.Tests
 		}
 
 		[Fact]
-		public void J44_ImageEffectsBlitWithTheirParametersAndPopupsBlurTheMainCamera()
+		public void ImageEffectsBlitWithTheirParametersAndPopupsBlurTheMainCamera()
 		{
 			Start();
 			var go = new GameObject("effect camera", typeof(Camera), typeof(GrayscaleEffect), typeof(ColorCorrectionEffect));
@@ -137,7 +137,7 @@ namespace DraroMex.Tests
 		}
 
 		[Fact]
-		public void J45_UI2CodeWritesFieldsAndLookupsForASmallTree()
+		public void UI2CodeWritesFieldsAndLookupsForASmallTree()
 		{
 			Start();
 			string dir = Directory.CreateTempSubdirectory("ui2code").FullName, cwd = Directory.GetCurrentDirectory();
@@ -174,7 +174,7 @@ namespace DraroMex.Tests
 
 		// Each entry into the game queues the three daily notices again; SendLocalPush (on pause) has an empty body, so they only stay queued.
 		[Fact]
-		public void J46_EnteringQueuesTheDailyNoticesAndPauseSendsNothing()
+		public void EnteringQueuesTheDailyNoticesAndPauseSendsNothing()
 		{
 			NewPlayer();
 			var field = typeof(Game).GetField("m_localPushData", Any);
@@ -190,7 +190,7 @@ namespace DraroMex.Tests
 		}
 
 		[Fact]
-		public void J47_HomeMusicItsOnOffStateTheEffectCacheWaitingScreenAndPageSnap()
+		public void HomeMusicItsOnOffStateTheEffectCacheWaitingScreenAndPageSnap()
 		{
 			NewPlayer();
 			var am = AudioManager.Instance;

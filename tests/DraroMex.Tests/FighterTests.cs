@@ -16,7 +16,7 @@ namespace DraroMex.Tests
 		static int Count(string nick, string list, string keyName, string key) => J.I(Server(nick).Of(list).FirstOrDefault(o => J.S(o[keyName]) == key)?["count"]);
 
 		[Fact]
-		public void J18_ListsFightersByRatingOpensOneAndFollowsHowToGetToACampaignLevel()
+		public void ListsFightersByRatingOpensOneAndFollowsHowToGetToACampaignLevel()
 		{
 			string nick = NewPlayer();
 			Srv(nick, "Grant", "14001", 1);
@@ -36,7 +36,7 @@ namespace DraroMex.Tests
 		}
 
 		[Fact]
-		public void J19_CombinesAFighterFromEnoughMaterialsAndPromptsWhenTooFew()
+		public void CombinesAFighterFromEnoughMaterialsAndPromptsWhenTooFew()
 		{
 			string nick = NewPlayer();
 			Srv(nick, "Grant", "112001", 10);
@@ -51,7 +51,7 @@ namespace DraroMex.Tests
 		}
 
 		[Fact]
-		public void J20_AdvancesAFighterSpendingMaterialsAndCash()
+		public void AdvancesAFighterSpendingMaterialsAndCash()
 		{
 			string nick = NewPlayer();
 			var f = F(nick, "13002");
@@ -66,7 +66,7 @@ namespace DraroMex.Tests
 		}
 
 		[Fact]
-		public void J21_RefitsByHandThenAutoRefitsKeepingOnlyTheWantedTrade()
+		public void RefitsByHandThenAutoRefitsKeepingOnlyTheWantedTrade()
 		{
 			string nick = NewPlayer();
 			var f = F(nick, "13002");
@@ -90,7 +90,7 @@ namespace DraroMex.Tests
 		static int[] Refit(JsonObject f) => new[] { "Attack", "Defence", "Hp", "Energy" }.Select(s => J.I(f["refit" + s])).ToArray();
 
 		[Fact]
-		public void J22_FusesAFighterIntoAnotherOrOffersTheBlackMarketWithoutACrystal()
+		public void FusesAFighterIntoAnotherOrOffersTheBlackMarketWithoutACrystal()
 		{
 			string nick = NewPlayer();
 			Srv(nick, "Grant", "14001", 2);

@@ -23,7 +23,7 @@ namespace DraroMex.Tests
 		static void Level(string nick, int level) { Server(nick)["level"] = level; Srv(nick, "LevelChanged"); }
 
 		[Fact]
-		public void J25_FillsASlotGearsItAutoMountsSwapsFillsAWingPositionOpensAnAchievementButNotALockedSlot()
+		public void FillsASlotGearsItAutoMountsSwapsFillsAWingPositionOpensAnAchievementButNotALockedSlot()
 		{
 			string nick = NewPlayer();
 			foreach (var k in new[] { "13001", "13003", "12001", "12002", "12003", "20002", "20009", "30001", "30002", "40001", "50002" }) Srv(nick, "Grant", k, 1);

@@ -43,7 +43,7 @@ namespace DraroMex.Tests
 		static string S(JsonNode n) => Servers.J.S(n);
 
 		[Fact]
-		public void J16_LootFromNpcAndPlayerCombineAndNoEnergyPrompt()
+		public void LootFromNpcAndPlayerCombineAndNoEnergyPrompt()
 		{
 			string other = NewPlayer();
 			Server(other).L("fragmentSelfList").Add(new JsonObject { ["id"] = "f" + other, ["typeId"] = "120202", ["num"] = 1 });
@@ -78,7 +78,7 @@ namespace DraroMex.Tests
 		}
 
 		[Fact]
-		public void J17_OccupyWinExtendCancelQuickOccupyAndSell()
+		public void OccupyWinExtendCancelQuickOccupyAndSell()
 		{
 			string other = NewPlayer();
 			Do("click btn_challenge", "click btn_loot_oil_field");
