@@ -40,7 +40,7 @@ public class BloodWarDifficultyFighterButtonPan
 	
 	public GameObject Create(Britero.Scene scene, GameObject parent)
 	{
-		ObjectInstance = (GameObject)scene.InstantiatePrefab(parent, "UI/Bloodwar/bloodwar_difficulty_fighter_btn");
+		ObjectInstance = scene.InstantiatePrefab(parent, "UI/Bloodwar/bloodwar_difficulty_fighter_btn");
 		
 		m_imgBg = ObjectInstance.GetComponent<Image>();
 		m_btnCellButton = ObjectInstance.GetComponent<Button>();

@@ -131,8 +131,8 @@ public class Equipment
 	{
 		int scoreA = (a.LineupSlotId == string.Empty ? 0 : 10000);
 		int scoreB = (b.LineupSlotId == string.Empty ? 0 : 10000);
-		scoreA += ((int)(a.StaticData["quality"]) * 1000 + (int)(a.Level)); 
-		scoreB += ((int)(b.StaticData["quality"]) * 1000 + (int)(b.Level)); 
+		scoreA += ((int)(a.StaticData["quality"]) * 1000 + a.Level); 
+		scoreB += ((int)(b.StaticData["quality"]) * 1000 + b.Level); 
 		if(scoreA < scoreB)
 		{
 			return 1;
@@ -151,8 +151,8 @@ public class Equipment
 	{
 		// Quality outweighs level, and being equipped only breaks ties between equal quality and
 		// level.
-		int scoreA = (int)(a.StaticData["quality"]) * 10000 + (int)(a.Level) * 10; 
-		int scoreB = (int)(b.StaticData["quality"]) * 10000 + (int)(b.Level) * 10; 
+		int scoreA = (int)(a.StaticData["quality"]) * 10000 + a.Level * 10; 
+		int scoreB = (int)(b.StaticData["quality"]) * 10000 + b.Level * 10; 
 		scoreA += (a.LineupSlotId == string.Empty ? 0 : 1); 
 		scoreB += (b.LineupSlotId == string.Empty ? 0 : 1); 
 		if(scoreA < scoreB)
@@ -173,8 +173,8 @@ public class Equipment
 	{
 		// Here level outweighs quality, and quality must stay below 1000 to not cross into the
 		// level weight.
-		int scoreA = (int)(a.StaticData["quality"]) * 10 + (int)(a.Level) * 10000; 
-		int scoreB = (int)(b.StaticData["quality"]) * 10 + (int)(b.Level) * 10000; 
+		int scoreA = (int)(a.StaticData["quality"]) * 10 + a.Level * 10000; 
+		int scoreB = (int)(b.StaticData["quality"]) * 10 + b.Level * 10000; 
 		scoreA += (a.LineupSlotId == string.Empty ? 0 : 1); 
 		scoreB += (b.LineupSlotId == string.Empty ? 0 : 1); 
 		if(scoreA < scoreB)
@@ -196,8 +196,8 @@ public class Equipment
 	/// </summary>
 	public static int SortByQualityLevelFunc(Equipment a, Equipment b)
 	{
-		int scoreA = (int)(a.StaticData["quality"]) * 10000 + (int)(a.Level) * 10; 
-		int scoreB = (int)(b.StaticData["quality"]) * 10000 + (int)(b.Level) * 10; 
+		int scoreA = (int)(a.StaticData["quality"]) * 10000 + a.Level * 10; 
+		int scoreB = (int)(b.StaticData["quality"]) * 10000 + b.Level * 10; 
 		if(scoreA < scoreB)
 		{
 			return 1;

@@ -255,7 +255,7 @@ public class FighterAutoRefit : Britero.Scene
         m_txtRefitMetalCount.text   = needMetalCount + "/" + m_refitMetalNum;
         // Integer division floors the cap, e.g. 123 metal on a ten-batch gives 123 / 50 = 2
         // rounds.
-        m_maxRefitActionTime        = (int)(m_refitMetalNum / needMetalCount);
+        m_maxRefitActionTime        = m_refitMetalNum / needMetalCount;
 
         if( m_refitType == 1 )
         {

@@ -336,7 +336,7 @@ public class FighterInfo : Britero.Scene
 		Text txtTitle = FindChildObject(go, "txt_title").GetComponent<Text>();
 		txtTitle.text = title;
 		
-		RectTransform trans = go.GetComponent<RectTransform>() as RectTransform;
+		RectTransform trans = go.GetComponent<RectTransform>();
 		trans.anchoredPosition = new Vector2(0, -contentH);
 		
 		contentH += trans.rect.height;
@@ -398,7 +398,7 @@ public class FighterInfo : Britero.Scene
 			Text txtDesp = FindChildObject(go, "txt_desp").GetComponent<Text>();
 			txtDesp.text = despts[i];
 			
-			RectTransform trans = go.GetComponent<RectTransform>() as RectTransform;
+			RectTransform trans = go.GetComponent<RectTransform>();
 			trans.anchoredPosition = new Vector2(0, -contentH);
 			
 			contentH += txtDesp.preferredHeight;
@@ -429,7 +429,7 @@ public class FighterInfo : Britero.Scene
 			Britero.SceneManager.Instance.PushScene("MissileInformationScene", null, d, true, true);
 		});
 		
-		RectTransform trans = go.GetComponent<RectTransform>() as RectTransform;
+		RectTransform trans = go.GetComponent<RectTransform>();
 		
 		//锚点
 		trans.anchorMax = new Vector2(0.5f, 1);
@@ -549,7 +549,7 @@ public class FighterInfo : Britero.Scene
 			float height = txtPartnershipName.preferredHeight;
 			height += txtPartnershipDesp.preferredHeight;
 			
-			RectTransform trans = go.GetComponent<RectTransform>() as RectTransform;
+			RectTransform trans = go.GetComponent<RectTransform>();
 			trans.anchoredPosition = new Vector2(0, -contentH);
 			contentH += height;
 			contentH += 20;
@@ -623,7 +623,7 @@ public class FighterInfo : Britero.Scene
 			float height = txtPartnershipName.preferredHeight;
 			height += txtDesp.preferredHeight;
 			
-			RectTransform trans = go.GetComponent<RectTransform>() as RectTransform;
+			RectTransform trans = go.GetComponent<RectTransform>();
 			trans.anchoredPosition = new Vector2(0, -contentH);
 			contentH += height;
 			contentH += 20;
@@ -636,7 +636,7 @@ public class FighterInfo : Britero.Scene
 		Text introText = go.GetComponent<Text>();
 		introText.text = fighter.GetDescription();
 		
-		RectTransform trans = go.GetComponent<RectTransform>() as RectTransform;
+		RectTransform trans = go.GetComponent<RectTransform>();
 		trans.anchoredPosition = new Vector2(0, -contentH);
 		
 		// This is the last section, so no trailing gap is added.

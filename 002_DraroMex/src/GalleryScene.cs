@@ -262,7 +262,7 @@ public class GalleryScene : global::Britero.Scene
                 SceneManager.Instance.PushScene("FighterInfo", null, data, true, false);
             });
 
-        RectTransform tr = (RectTransform)obj.GetComponent<RectTransform>();
+        RectTransform tr = obj.GetComponent<RectTransform>();
         // The cell's x is its left edge, so the prefab is anchored by its centre at half a width
         // further right.
         tr.anchoredPosition = new Vector2(x + width / 2, y);

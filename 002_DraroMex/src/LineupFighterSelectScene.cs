@@ -172,7 +172,7 @@ public class LineupFighterSelectScene : Scene
         }
 
         int fighterCount = fightersForDisplay.Count;
-        int col = (int)Mathf.CeilToInt((float)fighterCount / 3.0f);
+        int col = Mathf.CeilToInt((float)fighterCount / 3.0f);
 
         float paddingX = 10.0f;
         float paddingY = 15.0f;
@@ -183,7 +183,7 @@ public class LineupFighterSelectScene : Scene
         for (int fighterIndex = 0; fighterIndex < fighterCount; ++fighterIndex)
         {
             // Index 4 lands in column 1, row 1; rows step downward from the top of the panel.
-            int tempColIndex = (int)fighterIndex / 3;
+            int tempColIndex = fighterIndex / 3;
             int tempRowIndex = fighterIndex % 3;
 
             positionX = fPrefabWidth / 2.0f + tempColIndex * (fPrefabWidth + paddingX);

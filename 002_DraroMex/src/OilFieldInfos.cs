@@ -31,7 +31,7 @@ public class OilFieldInfos
         PlayerInfo playerInfo = GameData.Instance.CurrentPlayerData.mPlayerInfo;
         for (int i = 0; i < oilFieldInfoList.Count; i++)
         {
-            JsonData entry = (JsonData)oilFieldInfoList[i];
+            JsonData entry = oilFieldInfoList[i];
             OilFieldInfo oilFieldInfo = new OilFieldInfo();
             oilFieldInfo.Parse(entry);
             OilFieldInfoList.Add(oilFieldInfo);
@@ -54,7 +54,7 @@ public class OilFieldInfos
         PlayerInfo playerInfo = GameData.Instance.CurrentPlayerData.mPlayerInfo;
         for (int i = 0; i < oilFieldInfoList.Count; i++)
         {
-            JsonData entry = (JsonData)oilFieldInfoList[i];
+            JsonData entry = oilFieldInfoList[i];
             // Null for an id that was never in a full refresh, and the Parse below then throws.
             OilFieldInfo oilFieldInfo = GetOilFieldInfoByTypeKey((string)entry["id"]);
 

@@ -131,7 +131,7 @@ namespace DraroMex
                 resetLoginedInfo();
             }
 
-            LoginedServers = (JsonData)m_loginedInfo["loginedServers"];                     
+            LoginedServers = m_loginedInfo["loginedServers"];                     
         }
 
         private void SaveLoginedInfo()
@@ -144,10 +144,10 @@ namespace DraroMex
             // 设置logined_servers的基本内容
             for (int i = 0; i < LoginedServers.Count; ++i)
             {
-                JsonData ls = (JsonData)LoginedServers[i];
+                JsonData ls = LoginedServers[i];
                 for (int j = 0; j < GameServers.Count; ++j)
                 {
-                    JsonData gs = (JsonData)GameServers[j];
+                    JsonData gs = GameServers[j];
 
                     if (gs["subServerId"].Equals(ls["subServerId"]))
                     {
@@ -167,7 +167,7 @@ namespace DraroMex
             // 移除无效目标列表中不的服务器
             for (int i = LoginedServers.Count - 1; i >= 0; --i)
             {
-                JsonData ls = (JsonData)LoginedServers[i];
+                JsonData ls = LoginedServers[i];
                 if (!((System.Collections.IDictionary)ls).Contains("url") || ((string)ls["url"]) == string.Empty)
                 {
                     ((System.Collections.IList)LoginedServers).RemoveAt(i);
@@ -204,7 +204,7 @@ namespace DraroMex
             //  2. add the logined server, place it in the end
             for (int i = LoginedServers.Count - 1; i >= 0; --i)
             {
-                JsonData ls = (JsonData)LoginedServers[i];
+                JsonData ls = LoginedServers[i];
                 if (CurrentServer["subServerId"].Equals(ls["subServerId"]))
                 {
                     GameUtils.Log(string.Format("server {0} has already added, remove and re-add", CurrentServer["name"]));

@@ -43,7 +43,7 @@ namespace DraroMex
                    PayItems.Clear();
                    for (int i = 0, l = data.Count; i < l; ++i)
                    {
-                       JsonData item_data = (JsonData)data[i];
+                       JsonData item_data = data[i];
 
                        PayItem item = new PayItem();
                        item.Parse(item_data);
