@@ -319,20 +319,19 @@ public class LootOilFieldHomePageScene : Britero.Scene
     
     private void RefreshMyInfo()
     {
-        // Counts the player's fields whose EndTime is still in the future and shows them in the
+        // Collects the player's fields whose EndTime is still in the future and shows them in the
         // held-field slots.
         List<OilFieldInfo> m_myOilFieldInfoList = GameData.Instance.CurrentPlayerData.mOilFieldInfos.MyOilFieldInfoList;
         
-        int occupyCnt = 0;
         List<OilFieldInfo> activeOilFieldInfoList = new List<OilFieldInfo>();
         for (int index = 0; index < m_myOilFieldInfoList.Count; index++)
         {
             if (m_myOilFieldInfoList[index].EndTime > Watch.Instance.Now)
             {
-                occupyCnt++;
                 activeOilFieldInfoList.Add(m_myOilFieldInfoList[index]);
             }
         }
+        int occupyCnt = activeOilFieldInfoList.Count;
 
 		// No held field shows the tip and quick occupy; one hides the tip; two or more hide quick
 		// occupy as well.
