@@ -263,11 +263,11 @@ public class BattleScene : Scene
     {
         // Writes the speed stored by OnSpeedButton to disk.
         UnityEngine.PlayerPrefs.Save();
-        // Time.timeScale is global. Without this reset, the chosen battle speed would carry into
-        // every later scene.
-        UnityEngine.Time.timeScale = 1;
         Hide();
         ChangeState(UIState.State_Uninit);
+        // Time.timeScale is global. Without this reset, the chosen battle speed would carry into
+        // every later scene. It comes after ChangeState, whose leave-Loading step sets the speed.
+        UnityEngine.Time.timeScale = 1;
     }
 
     public void ChangeState(UIState uiState)
