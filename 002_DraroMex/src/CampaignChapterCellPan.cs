@@ -45,8 +45,8 @@ public class CampaignChapterCellPan {
 
     public void RefreshData()
     {
-        //5个按钮
-        for(int i = 0; i < 5; ++i)
+        //最多5个按钮，最后一页只建到最后一个章节
+        for(int i = 0; i < 5 && (m_index - 1) * 5 + i < DataMgr.Instance.ChapterData.Count; ++i)
         {
             CampaignChapterButtonPan campaignChapterButtonPan = null;
             if(i < m_campaignChapterButtonPanList.Count)
