@@ -140,8 +140,8 @@ public class MissileSelectScene : Scene
         List<Missile> missileList = new List<Missile>();
         for (int i = 0; i < indexMissileList.Count; i++)
         {
-            // 既可以用于普通升级, 也可以用同名导弹
-            if (indexMissileList[i].IsInnateMissile == 0 && indexMissileList[i].Id != m_missile.Id)
+            // 既可以用于普通升级, 也可以用同名导弹; 阵容中的导弹不可消耗
+            if (indexMissileList[i].IsInnateMissile == 0 && indexMissileList[i].Id != m_missile.Id && indexMissileList[i].LineupSlotId == string.Empty)
             {
                 missileList.Add(indexMissileList[i]);
             }

@@ -33,14 +33,17 @@ namespace DraroMex.Tests
 			Assert.Single(Server(nick).L("playerMissiles"), m => Servers.J.I(m["isInnateMissile"]) == 0);
 		}
 
-		// the upgrade has five slots, so the picker takes no sixth missile
+		// the upgrade has five slots, so the picker takes no sixth missile; a missile fitted in a lineup is not offered
 		[Fact]
-		public void MissilePickerTakesAtMostFive()
+		public void MissilePickerTakesAtMostFiveAndNoneFromALineup()
 		{
 			string nick = NewPlayer();
-			Srv(nick, "Grant", "20001", 7);
+			Srv(nick, "Grant", "20001", 8);
+			var p = Server(nick);
+			Srv(nick, "SetMissile", (System.Text.Json.Nodes.JsonObject)p.L("playerLineupSlots")[0], "missile2Id", Servers.J.S(p.Of("playerMissiles").Last()["id"]));
 			Reenter();
-			Do("click btn_missile", "click btn_missile", "click btn_upgrade", "click missile_cell_empty(Clone)/btn_missile");
+			Do("click btn_missile", "click btn_missile#2", "click btn_upgrade", "click missile_cell_empty(Clone)/btn_missile");
+			Assert.Null(Player.Find("Content/missile_cell(Clone)/btn_missile#7"));
 			Do(Enumerable.Range(1, 6).Select(i => "click Content/missile_cell(Clone)/btn_missile#" + i).Append("click btn_confirm").ToArray());
 			Assert.Equal("5", Harness.Text("txt_expend_missile_num"));
 		}
